@@ -1,0 +1,10 @@
+using UnityEngine;
+
+
+namespace Prime31
+{
+	public class EtceteraGUIManagerTwo : MonoBehaviourGUI
+	{
+		
+	}
+}

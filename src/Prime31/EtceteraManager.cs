@@ -1,0 +1,10 @@
+using UnityEngine;
+
+
+namespace Prime31
+{
+	public class EtceteraManager : AbstractManager
+	{
+
+	}
+}
