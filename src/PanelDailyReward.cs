@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Rest;
 
 public class PanelDailyReward : MonoBehaviour {
 
@@ -171,9 +170,9 @@ public class PanelDailyReward : MonoBehaviour {
 				RewardSafeController._main.EmitCurrencyParticles (true);
 		}
 		
-		UserManager.AddCurrency (rewards[0], UserManager.Currencies.Love, addToHighScore:true);
-		UserManager.AddCurrency (rewards[1], UserManager.Currencies.Hate, addToHighScore:true);
-		UserManager.AddCurrency (rewards[2], UserManager.Currencies.Hard, addToHighScore:true);
+		UserManager.AddCurrency (rewards[0], UserManager.Currencies.Love, saveStats:true);
+		UserManager.AddCurrency (rewards[1], UserManager.Currencies.Hate, saveStats:true);
+		UserManager.AddCurrency (rewards[2], UserManager.Currencies.Hard, saveStats:true);
 		MenuController._main.Update_HomeUserData ();
 
 		MenuUIController._main.CloseRewardSafeController ();

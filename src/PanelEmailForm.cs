@@ -44,7 +44,7 @@ public class PanelEmailForm : MonoBehaviour {
 
     IEnumerator SendForm() {
 
-		yield return Rest.Utils.CheckInternetConnection ();
+		yield return Utils.CheckInternetConnection ();
 
 		if (!AppConfig.isOnline) {
 			MenuUIController._main.OpenOrClose_NoInternet (true);

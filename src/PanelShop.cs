@@ -170,7 +170,7 @@ public class PanelShop : MonoBehaviour
 
         if (restartCategoryToSelectedOne)
         {
-            if (SlapController.weaponType == SlapController.WeaponType.Hate)
+            if (SlapController.weaponType == SlapController.WEAPON_TYPES.HATE)
             {
                 LoadCategory(1);
             }

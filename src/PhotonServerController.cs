@@ -10,6 +10,7 @@ public class PhotonServerController : MonoBehaviour {
 
 	void Start () 
 	{
+		_main = this;
 		photonView = GetComponent<PhotonView>();
 	}
 

@@ -1,0 +1,41 @@
+// Stand-in for the Unity engine's UI components (UnityEngine.UI): they hold what the scripts set;
+// nothing is drawn.
+namespace UnityEngine.UI
+{
+    public class Graphic : MonoBehaviour
+    {
+        public Color color = Color.white;
+        public RectTransform rectTransform { get { return (RectTransform)transform; } }
+    }
+
+    public class Text : Graphic { public string text = ""; }
+
+    public class Image : Graphic
+    {
+        public Sprite sprite;
+        public float fillAmount = 1;
+    }
+
+    public class Selectable : MonoBehaviour { public bool interactable = true; }
+    public class Button : Selectable { }
+    public class InputField : Selectable { public string text = ""; }
+    public class Shadow : MonoBehaviour { public Color effectColor; }
+    /// <summary>Lays its children out in one row of cells.</summary>
+    public class GridLayoutGroup : MonoBehaviour
+    {
+        public Vector2 cellSize = new Vector2(300, 300);
+        public Vector2 spacing;
+        void LateUpdate()
+        {
+            for (int i = 0; i < transform.childCount; i++) transform.GetChild(i).localPosition = new Vector3(i * (cellSize.x + spacing.x), 0, 0);
+        }
+    }
+
+    public class ScrollRect : MonoBehaviour
+    {
+        public RectTransform content;
+        public bool horizontal = true;
+        public Vector2 normalizedPosition;
+        public float horizontalNormalizedPosition { get { return normalizedPosition.x; } set { normalizedPosition.x = value; } }
+    }
+}
