@@ -80,6 +80,7 @@ namespace UnityEngine
         public static WebCamDevice[] devices { get { return new[] { new WebCamDevice { name = "Camera 0" } }; } }
         public string deviceName { get; private set; }
         public bool isPlaying { get; private set; }
+        internal WebCamTexture() { }
         public WebCamTexture(string deviceName, int width, int height, int fps) { this.deviceName = deviceName; this.width = width; this.height = height; }
         public void Play() { isPlaying = true; Console.WriteLine("Camera playing: " + deviceName); }
         public void Stop() { isPlaying = false; }

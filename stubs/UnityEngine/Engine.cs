@@ -121,7 +121,7 @@ namespace UnityEngine
 
         internal static void Added(Component c)
         {
-            FillBlanks(c);
+            if (!building) FillBlanks(c);
             if (building || c.gameObject.isAsset || !(c is MonoBehaviour mb) || !c.gameObject.activeInHierarchy) return;
             Enable(mb);
         }
