@@ -40,7 +40,11 @@ public class AssetsBundleManager
 		if (MenuUIController._main != null)
 		{
 			MenuUIController._main.Hide_Downloading();
-			MenuUIController._main.PanelPreGame_CheckIfBundleExists();
+			//Refresh the pre-game panel: thumbnail and action buttons
+			if (MenuController.characterIn != null)
+			{
+				MenuUIController._main.OpenPanelPreGame(MenuController.characterIn);
+			}
 		}
 	}
 }
