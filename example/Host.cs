@@ -101,7 +101,7 @@ public class Host : IDisposable
         List<Component> found = Active(type);
         int index = ps.Length == 0 && arg != null ? int.Parse(arg) : 0;
         if (found.Count <= index && !method.IsStatic) { Console.WriteLine("No active " + target[0]); Engine.Frame(); return; }
-        object[] values = ps.Select(p => arg == null ? p.DefaultValue : Convert.ChangeType(arg, p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
+        object[] values = ps.Select((p, i) => arg == null || i > 0 ? p.DefaultValue : Convert.ChangeType(arg, p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
         Engine.Invoke(method.IsStatic ? null : found[index], method, values);
         Engine.Frame();
     }

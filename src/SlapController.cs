@@ -1105,6 +1105,7 @@ public class SlapController : MonoBehaviour
         // SwipeRigth.
         CAN_PLAY = false;
         skeletonAnimation.state.TimeScale = 0;
+        StartCoroutine(TakeScreenShot());
 
         if (gameMode == GameModes.Online)
         {
