@@ -75,6 +75,7 @@ public class GameTests
             host.Wait(3.8f);
             KnockOutSafeController safes = UI_Manager._main.knockOutSafeController;
             Assert.True(safes.gameObject.activeSelf);
+            Assert.True(Engine.Objects.First(o => o.name == "bDoubleVideo").activeSelf);
 
             int hate = UserManager.user.currency_hate, love = UserManager.user.currency_love;
             host.Execute("tap KnockOutSafeButton.SelectSafe 1");
@@ -115,6 +116,19 @@ public class GameTests
             host.Wait(0.2f);
             Assert.Equal("DOUBLE UP!", safes.textTitle.text);
             Assert.Equal(2 * won, UserManager.user.currency_hate + UserManager.user.currency_love + UserManager.user.currency_hard - hate - love - gems);
+        }
+    }
+
+    [Fact]
+    public void WithNoVideoReadyTheDoubleButtonHides()
+    {
+        using (Host host = StartMatch())
+        {
+            UnityEngine.Advertisements.Advertisement.Reset();
+            Prime31.Chartboost.Reset();
+            for (int i = 0; i < 50; i++) host.Execute("key LeftArrow");
+            host.Wait(3.8f);
+            Assert.False(Engine.Objects.First(o => o.name == "bDoubleVideo").activeSelf);
         }
     }
 

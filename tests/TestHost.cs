@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -13,14 +15,16 @@ using Xunit;
 /// </summary>
 public static class TestHost
 {
+    static Dictionary<FieldInfo, object> initial;
+
     public static Host Start(string dataDir = null, params string[] args)
     {
-        foreach (Type type in typeof(SlapController).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition && !t.Name.Contains("<")))
-        {
-            foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-                if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-            type.TypeInitializer?.Invoke(null, null);
-        }
+        // Reading a static field runs its type's initializer, so the first read gives its initial value.
+        initial = initial ?? typeof(SlapController).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition && !t.Name.Contains("<"))
+            .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)).Where(f => !f.IsLiteral && !f.IsInitOnly)
+            .ToDictionary(f => f, f => f.GetValue(null));
+        foreach (KeyValuePair<FieldInfo, object> field in initial)
+            field.Key.SetValue(null, field.Value is IList ? Activator.CreateInstance(field.Value.GetType()) : field.Value);
         dataDir = dataDir ?? NewDataDir();
         return new Host(new[] { "--data", dataDir }.Concat(args).ToArray());
     }
