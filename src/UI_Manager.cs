@@ -354,7 +354,7 @@ public class UI_Manager : MonoBehaviour
 	public void HideGoMenu()
 	{
 		HideAll ();
-		panel_GoMenu.SetActive (true);
+		panel_GoMenu.SetActive (false);
 		AudioManager.PlaySound ("Effects/Selection_1");
 		SlapController.CAN_PLAY = true;
 	}

@@ -240,6 +240,9 @@ public class GameTests
             Assert.Equal(2, AdsManager.keepPlayingCounter);
             host.Execute("tap SlapController.KeepPlayingPressed");
             Assert.Equal(0, AdsManager.keepPlayingCounter);
+            host.Execute("tap UI_Manager.HideGoMenu");
+            Assert.False(UI_Manager._main.panel_GoMenu.activeSelf);
+            Assert.True(SlapController.CAN_PLAY);
 
             host.Execute("tap UI_Manager.GoToMenu");
             host.Wait(4);

@@ -176,19 +176,26 @@ public class OnlineTests
         }
     }
 
+    /// <summary>Queues for arena 1, then a remote player joins and answers as the game on the other side would.</summary>
+    static PhotonPlayer JoinBob(Host host, string facebookId)
+    {
+        host.Execute("tap PanelArenaUI.SelectArena");
+        host.Wait(0.5f);
+        PhotonPlayer bob = null;
+        bob = PhotonNetwork.AddRemotePlayer("Bob", (method, args) =>
+        {
+            if (method == "RPC_PreStartGame") bob.SendRpc("ReceiveEnemyData", "Bob", "4", "12", "clown", facebookId);
+            if (method == "ReceiveEnemyIsReady") bob.SendRpc("ReceiveEnemyIsReady", "Ready");
+        });
+        return bob;
+    }
+
     [Fact]
     public void AgainstAPlayerTheStatesGoBothWaysAndLeavingMakesTheUserWin()
     {
         using (Host host = StartInArenas(20, "--facebook", "Alice"))
         {
-            host.Execute("tap PanelArenaUI.SelectArena");
-            host.Wait(0.5f);
-            PhotonPlayer bob = null;
-            bob = PhotonNetwork.AddRemotePlayer("Bob", (method, args) =>
-            {
-                if (method == "RPC_PreStartGame") bob.SendRpc("ReceiveEnemyData", "Bob", "4", "12", "clown", "fb_ben_alice");
-                if (method == "ReceiveEnemyIsReady") bob.SendRpc("ReceiveEnemyIsReady", "Ready");
-            });
+            PhotonPlayer bob = JoinBob(host, "fb_ben_alice");
             host.Execute("tap SocialManager.LoginOnFacebook");
             host.Wait(1);
             Assert.Contains("ReceiveEnemyData", bob.received);
@@ -218,14 +225,7 @@ public class OnlineTests
     {
         using (Host host = StartInArenas(20))
         {
-            host.Execute("tap PanelArenaUI.SelectArena");
-            host.Wait(0.5f);
-            PhotonPlayer bob = null;
-            bob = PhotonNetwork.AddRemotePlayer("Bob", (method, args) =>
-            {
-                if (method == "RPC_PreStartGame") bob.SendRpc("ReceiveEnemyData", "Bob", "4", "12", "clown", "");
-                if (method == "ReceiveEnemyIsReady") bob.SendRpc("ReceiveEnemyIsReady", "Ready");
-            });
+            PhotonPlayer bob = JoinBob(host, "");
             host.Wait(16);
             bob.SendRpc("ReceiveEnemyFinished", "1.5", "50");
             host.Wait(3.5f);

@@ -281,7 +281,7 @@ namespace UnityEngine
                 if (pair.Key is Component src && !(src is Transform)) CopyFields(src, pair.Value, map, 0);
             root.name = go.name + "(Clone)";
             root.transform.localPosition = go.transform.localPosition;
-            foreach (Component c in map.Values.OfType<Component>()) if (building) { } else FillBlanks(c);
+            if (!building) foreach (Component c in map.Values.OfType<Component>()) FillBlanks(c);
             if (!building && root.active) Propagate(root, true);
             return root;
         }
