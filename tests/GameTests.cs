@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
@@ -152,9 +151,12 @@ public class GameTests
     {
         using (Host host = StartMatch())
         {
-            using (HttpClient client = new HttpClient())
-                client.PostAsync(host.server.Url + "query.php", new FormUrlEncodedContent(new Dictionary<string, string>
-                { { "query", "add_slaps" }, { "character_id", "1" }, { "hate", "100" }, { "love", "7" } })).Wait();
+            WWWForm others = new WWWForm();
+            others.AddField("query", "add_slaps");
+            others.AddField("character_id", "1");
+            others.AddField("hate", 100);
+            others.AddField("love", 7);
+            Assert.Equal("OK", new WWW(host.server.Url + "query.php", others).text);
             host.server.down = true;
             host.Execute("swipe left");
             host.Execute("swipe left");

@@ -334,7 +334,7 @@ namespace UnityEngine
                 for (int i = 0; i < a.Length; i++) na.SetValue(CopyValue(a.GetValue(i), map, depth + 1), i);
                 return na;
             }
-            if (v != null && depth < 8 && v.GetType().IsClass && v.GetType().IsSerializable && !(v is string) && v.GetType().Assembly != typeof(Engine).Assembly && !(v is Delegate))
+            if (v != null && depth < 8 && IsGameSerializable(v.GetType()))
             {
                 object copy = Activator.CreateInstance(v.GetType(), true);
                 CopyFields(v, copy, map, depth + 1);
@@ -386,7 +386,7 @@ namespace UnityEngine
             }
         }
 
-        static bool IsGameSerializable(Type t) { return t.IsClass && t.IsSerializable && t.Assembly != typeof(Engine).Assembly && !typeof(Delegate).IsAssignableFrom(t); }
+        static bool IsGameSerializable(Type t) { return t.IsClass && t.IsSerializable && t.Assembly != typeof(Engine).Assembly && t.Assembly != typeof(object).Assembly; }
 
         static Object Blank(Type type, string name, GameObject host)
         {
