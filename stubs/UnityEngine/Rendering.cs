@@ -51,9 +51,8 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         public bool isPlaying { get; private set; }
-        public int emitted { get; private set; }
         internal override void OnAttached() { if (gameObject.GetComponent<ParticleSystemRenderer>() == null) gameObject.Attach(new ParticleSystemRenderer()); }
-        public void Emit(int count) { emitted += count; }
+        public void Emit(int count) { }
         public void Play() { isPlaying = true; }
         public void Stop() { isPlaying = false; }
     }
@@ -61,8 +60,7 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         public RuntimeAnimatorController runtimeAnimatorController;
-        public string lastState { get; private set; }
-        public void Play(string stateName, int layer = -1) { lastState = stateName; }
+        public void Play(string stateName, int layer = -1) { }
     }
 
     public class AudioSource : Behaviour
