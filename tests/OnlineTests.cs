@@ -208,6 +208,11 @@ public class OnlineTests
             host.Wait(4.5f);
             Assert.Equal(OnlineGameController.OnlineGameStates.INGAME, OnlineGameController.onlineGameState);
             Assert.Contains("ReceiveEnemyCurrentState", bob.received);
+            for (int i = 0; i < 5; i++) host.Execute("key LeftArrow");
+            float meter = SlapController.knockOutHate_value;
+            host.Wait(1);
+            Assert.Equal(meter - 3, SlapController.knockOutHate_value, 1);
+            Assert.InRange(OnlineGameController.timerCountDownValue, 20, 29);
             bob.SendRpc("ReceiveEnemyCurrentState", "2.5", "20");
             OnlineGameController online = TestHost.Find<OnlineGameController>();
             Assert.Equal(20, online.knockOutValue_Enemy);
