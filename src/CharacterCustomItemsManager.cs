@@ -28,7 +28,6 @@ public class CharacterCustomItemsManager : MonoBehaviour
 	/// </summary>
 	public void InitializeCustomManager(GameObject _character)
 	{
-		_main = this;
 		character = _character;
 		wornItems.Clear();
 
@@ -47,19 +46,21 @@ public class CharacterCustomItemsManager : MonoBehaviour
 	/// </summary>
 	public void WearItem(CustomItemsManager.CustomItem item)
 	{
-		PutOnItem(item);
-		PlayerPrefs.SetString("WEAR_" + item.itemType, item.name);
-		PlayerPrefs.Save();
-		panelCustomItems.InitializeColorOptionsButtons(currentPrefab.options);
+		if (PutOnItem(item))
+		{
+			PlayerPrefs.SetString("WEAR_" + item.itemType, item.name);
+			PlayerPrefs.Save();
+			panelCustomItems.InitializeColorOptionsButtons(currentPrefab.options);
+		}
 	}
 
-	private void PutOnItem(CustomItemsManager.CustomItem item)
+	private bool PutOnItem(CustomItemsManager.CustomItem item)
 	{
 		GameObject prefab = Resources.Load<GameObject>("Custom/" + item.name);
 		if (prefab == null || character == null)
 		{
 			Debug.LogWarning("Custom item not available: " + item.name);
-			return;
+			return false;
 		}
 
 		CustomItemPrefab worn;
@@ -81,6 +82,7 @@ public class CharacterCustomItemsManager : MonoBehaviour
 		}
 
 		ApplyColorOption(PlayerPrefs.GetInt("COLOR_" + item.name, 0));
+		return true;
 	}
 
 	/// <summary>
