@@ -104,9 +104,8 @@ namespace UnityEngine
         {
             string key = path + "|" + type.Name;
             if (cache.TryGetValue(key, out Object cached)) return cached;
-            string file = Directory.Exists(Path.GetDirectoryName(Path.Combine(Root, path)))
-                ? Directory.GetFiles(Path.GetDirectoryName(Path.Combine(Root, path)), Path.GetFileName(path) + ".*").OrderBy(f => f).FirstOrDefault()
-                : null;
+            string dir = Path.GetDirectoryName(Path.Combine(Root, path));
+            string file = Directory.Exists(dir) ? Directory.GetFiles(dir, Path.GetFileName(path) + ".*").OrderBy(f => f).FirstOrDefault() : null;
             Object asset = file == null ? null : LoadFile(file, type);
             cache[key] = asset;
             return asset;

@@ -311,7 +311,7 @@ namespace UnityEngine
             return copy;
         }
 
-        static IEnumerable<FieldInfo> Fields(Type type)
+        internal static IEnumerable<FieldInfo> Fields(Type type)
         {
             for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly))
@@ -345,7 +345,8 @@ namespace UnityEngine
 
         // ---- blank placeholders ----
 
-        static bool Serialized(FieldInfo f)
+        /// <summary>What the engine's serializer keeps: public or [SerializeField] instance fields.</summary>
+        internal static bool Serialized(FieldInfo f)
         {
             return !f.IsStatic && !f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !f.IsDefined(typeof(NonSerializedAttribute), true);
         }

@@ -71,14 +71,9 @@ namespace UnityEngine
         {
             protected override List<MemberInfo> GetSerializableMembers(Type objectType)
             {
-                List<MemberInfo> list = new List<MemberInfo>();
-                for (Type t = objectType; t != null && t != typeof(object); t = t.BaseType)
-                    foreach (FieldInfo f in t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly))
-                        if ((f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !f.IsDefined(typeof(NonSerializedAttribute), true)
-                            && !typeof(Object).IsAssignableFrom(f.FieldType) && !typeof(Object).IsAssignableFrom(f.FieldType.GetElementType() ?? typeof(int))
-                            && !typeof(Delegate).IsAssignableFrom(f.FieldType))
-                            list.Add(f);
-                return list;
+                return Engine.Fields(objectType).Where(f => Engine.Serialized(f) && !typeof(Object).IsAssignableFrom(f.FieldType)
+                    && !typeof(Object).IsAssignableFrom(f.FieldType.GetElementType() ?? typeof(int)) && !typeof(Delegate).IsAssignableFrom(f.FieldType))
+                    .Cast<MemberInfo>().ToList();
             }
             protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
             {
