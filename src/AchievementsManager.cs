@@ -144,13 +144,14 @@ public class AchievementsManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Order matters: seed first, then apply saved progress, then rebuild the buttons, then save
-    /// any levels gained while checking.
+    /// Order matters: seed first, then apply saved progress (once, so increments made since the
+    /// last save are kept), then rebuild the buttons, then save any levels gained while checking.
     /// </summary>
     public void InitializeAchievements()
     {
+        bool seeded = isJsonInitialized;
         InitializeLocalAchievements();
-        if (LocalStorage.FileExists("achievements.sma"))
+        if (!seeded && LocalStorage.FileExists("achievements.sma"))
             LoadAchievementsFromLocal();
 
         newAchievements = 0;
@@ -175,13 +176,6 @@ public class AchievementsManager : MonoBehaviour
                 a.currentValue = aJson.value;
                 a.currentLevel = aJson.level;
                 a.achievementJson = aJson;
-
-                // This counts levels that were already complete before this check; levels
-                // completed by CheckAchievement below are not counted until the next call.
-                if (a.currentLevel >= 6)
-                {
-                    totalCompleted++;
-                }
             }
             else
             {
@@ -191,6 +185,10 @@ public class AchievementsManager : MonoBehaviour
             }
 
             CheckAchievement(i, a);
+            if (a.currentLevel >= 6)
+            {
+                totalCompleted++;
+            }
             GenerateAchievementButton(a);
         }
 

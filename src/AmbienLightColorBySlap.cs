@@ -2,8 +2,8 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Keeps the ambient sky colour easing back toward the neutral colour each frame, starting from
-/// black.
+/// Sets the ambient sky colour to the colour of the side slapping on each slap, and eases it back
+/// toward the neutral colour each frame, starting from black.
 /// </summary>
 public class AmbienLightColorBySlap : MonoBehaviour {
 
@@ -18,6 +18,7 @@ public class AmbienLightColorBySlap : MonoBehaviour {
 
 	public void PulseSlapRandomColour ()
 	{
+		RenderSettings.ambientSkyColor = SlapController.weaponType == SlapController.WEAPON_TYPES.HATE ? hateSlapColour : loveSlapColour;
 	}
 	
 	void Update () {

@@ -40,6 +40,14 @@ public class AssetsBundleManager
 		if (MenuUIController._main != null)
 		{
 			MenuUIController._main.Hide_Downloading();
+			//The character's button in the grid shows its thumbnail at once
+			foreach (MenuCharacterButton button in PanelHome._main.charactersButtons)
+			{
+				if (button.characterClass.tag == tag)
+				{
+					button.InitializeButton();
+				}
+			}
 			//Refresh the pre-game panel: thumbnail and action buttons
 			if (MenuController.characterIn != null)
 			{

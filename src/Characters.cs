@@ -28,17 +28,21 @@ public class Characters
 	public static Character[] _characters;
 
 	/// <summary>
-	/// Decodes a JSON array of characters; empty or unreadable text gives an empty list.
+	/// Decodes a JSON array of characters; empty or unreadable text gives an empty list. The sum
+	/// of their hates and loves is the world total, kept as "TOTAL_WORLD_SLAPS".
 	/// </summary>
 	public static void DecodeCharacters(string json)
 	{
 		JSONNode N = JSON.Parse(json);
 		_characters = new Character[N.Count];
+		AppConfig.TotalGlobalHateAndLove = 0;
 		for (int i = 0; i < N.Count; i++)
 		{
 			_characters[i] = new Character();
 			JsonUtility.FromJsonOverwrite(N[i].ToString(), _characters[i]);
+			AppConfig.TotalGlobalHateAndLove += _characters[i].hate + _characters[i].love;
 		}
+		PlayerPrefs.SetInt("TOTAL_WORLD_SLAPS", AppConfig.TotalGlobalHateAndLove);
 	}
 
 	/// <summary>

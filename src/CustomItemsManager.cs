@@ -119,7 +119,7 @@ public class CustomItemsManager : MonoBehaviour
         {
             // This key uses the raw name without ToLower, so it only matches UnlockItem for names
             // that are already lower case, as all the catalog names are.
-            if(!PlayerPrefs.HasKey("Item_" + i.name))
+            if(!PlayerPrefs.HasKey("Item_" + i.name) && i != itemDuplicated)
             {
                 lockedItems.Add(i);
             }
@@ -128,8 +128,6 @@ public class CustomItemsManager : MonoBehaviour
         if(lockedItems.Count > 0)
         {
             itemReturned = lockedItems[Random.Range(0, lockedItems.Count)];
-            // The retry passes null, so the second pick is not checked against itemDuplicated.
-            // With one locked item left, the duplicate can be returned.
             if(itemReturned == null || itemReturned == itemDuplicated)
                 itemReturned = GetRandomLockedItem(null);
         }

@@ -157,9 +157,9 @@ public class LoadingScreenController : MonoBehaviour {
 		} else if (www.text.Contains ("OK")) {
 			//Contador
 			string con = www.text.Replace ("OK", string.Empty);
-			// The body is "OK" followed by the count, for example "OK1234" gives 1234. ToInt16
-			// throws on non-numeric text or values above 32767.
-			AppConfig.totalUsersNumber = System.Convert.ToInt16 (con);
+			// The body is "OK" followed by the count, for example "OK1234" gives 1234. ToInt32
+			// throws on non-numeric text.
+			AppConfig.totalUsersNumber = System.Convert.ToInt32 (con);
 			Debug.Log ("Total users:" + AppConfig.totalUsersNumber);
 		}
 	}

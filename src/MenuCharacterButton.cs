@@ -31,6 +31,7 @@ public class MenuCharacterButton : MonoBehaviour
 	public void InitializeCharacter(bool playSound)
 	{
 		SlapController.SetCharacterClass(characterClass);
+		MenuController._main.CheckIfIsFavourite();
 		MenuUIController._main.OpenPanelPreGame(characterClass, thumb.sprite);
 		PanelHome._main.selectedCharacterButtonGO = gameObject;
 

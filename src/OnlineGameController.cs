@@ -53,6 +53,7 @@ public class OnlineGameController : MonoBehaviour
     private float timerValue_MeAnim = 0;
     private float timerValue_EnemyAnim = 0;
     private bool canStartCountingTime;
+    private bool matchStarted;
 
     public static bool imWinner = false;
     public static bool isDraw = false;
@@ -103,6 +104,7 @@ public class OnlineGameController : MonoBehaviour
         timerValue_MeAnim = 0;
         timerValue_EnemyAnim = 0;
         canStartCountingTime = false;
+        matchStarted = false;
         imWinner = false;
         isDraw = false;
         gameIsNullForDisconnection = false;
@@ -214,6 +216,7 @@ public class OnlineGameController : MonoBehaviour
         UserManager.RemoveTrophies(arenaSettings.arenaId, arenaSettings.trophyLose);
 
         userEnemy.online_LastTrophies = userEnemy.online_trophies;
+        matchStarted = true;
 
         //Start Contagem...
         panelPreGame.SetActive(false);
@@ -253,13 +256,15 @@ public class OnlineGameController : MonoBehaviour
     }
 
     /// <summary>
-    /// The guard means only the first finish schedules the end screen, 3 seconds later.
+    /// The guard means only the first finish schedules the end screen, 3 seconds later. A finish
+    /// before 3-2-1-GO stops the pre-game countdown, so the match never starts.
     /// </summary>
     public void FinishGameWithDelay()
     {
         if (onlineGameState != OnlineGameStates.FINISHING && onlineGameState != OnlineGameStates.FINISH)
         {
             onlineGameState = OnlineGameStates.FINISHING;
+            CancelInvoke("PreGameCountDown");
             Invoke("ShowEndScreen", 3.0f);
         }
     }
@@ -270,11 +275,14 @@ public class OnlineGameController : MonoBehaviour
     }
 
     /// <summary>
-    /// Can be reached from both the countdown and the delayed finish. It moves currency each time
-    /// it runs, and the state is not checked here.
+    /// Can be reached from both the countdown and the delayed finish; it runs once a match. A match
+    /// that never started moves no currency or trophies.
     /// </summary>
     public void ShowEndScreen()
     {
+        if (onlineGameState == OnlineGameStates.FINISH)
+            return;
+
         AudioManager.PlaySound("Effects/ko_drum");
 
         multiplayerAudioSource.volume = 0.2f;
@@ -344,10 +352,11 @@ public class OnlineGameController : MonoBehaviour
         }
 
         //Se empate, devolver as gemas e remover as trophys do duelo anterior...
-        if(isDraw)
+        if(isDraw && matchStarted)
         {
             UserManager.AddCurrency(arenaSettings.betValue, UserManager.Currencies.Hard, true);
-            UserManager.AddTrophies(arenaSettings.arenaId, arenaSettings.trophyLose, arenaSettings.maximumTrophiesOnArena);
+            PlayerPrefs.SetInt("ArenaTrophies" + arenaSettings.arenaId, UserManager.user.online_LastTrophiesInArena);
+            UserManager.GetUserTrophies();
         }
 
         //Ganhar Gemas...
@@ -357,7 +366,7 @@ public class OnlineGameController : MonoBehaviour
 
         // The net prize is added with one flag and the bet with the other, so gems go up by the
         // prize in total; for example, a prize of 100 and a bet of 30 add 70 plus 30.
-        if (imWinner)
+        if (imWinner && matchStarted)
         {
             //Premiar Player atual com o premio do 'Arena' (arena.prize - arena.bet)...
             UserManager.AddCurrency(arenaSettings.prize - arenaSettings.betValue, UserManager.Currencies.Hard, true);
@@ -375,7 +384,7 @@ public class OnlineGameController : MonoBehaviour
             if (userEnemy.online_trophies < 0) //Let's avoid negative value on trophies, because Loss after win...
                 userEnemy.online_trophies = 0;
         }
-        else
+        else if (!isDraw && matchStarted)
         {
             //Se perder, adicionar trophyWin ao Adversario...
             userEnemy.online_trophies += arenaSettings.trophyWin;

@@ -29,10 +29,9 @@ public class PanelDailyReward : MonoBehaviour {
 			PlayerPrefs.SetInt ("REWARD_DAY",1);
 		}
 
-		// With i <= rewardDay, index 0 and indices up to rewardDay show as reached. On day 1 that
-		// lights icons 0 and 1.
+		// Indices below rewardDay show as reached. On day 1 that lights icon 0.
 		for (int i = 0; i < icons_gifts.Length; i++) {
-			if (i <= rewardDay)
+			if (i < rewardDay)
 				icons_gifts [i].sprite = sprite_iconStates [1];
 			else
 				icons_gifts [i].sprite = sprite_iconStates [0];
@@ -81,11 +80,12 @@ public class PanelDailyReward : MonoBehaviour {
 				//reseted to day 1
 				Debug.Log ("Daily reward reseted to day 1!");
 				// After a gap longer than 48 h the streak restarts, but a reward is still offered
-				// at day 1. In this branch isGoldSafe is left unset.
+				// at day 1.
 				PlayerPrefs.SetInt ("REWARD_DAY", 1);
 				PlayerPrefs.SetString ("LAST_DAILY_REWARD", serverLastRewardDate.ToString ());
 				RewardSafeController.rewardType = AdsManager.VIDEO_REWARDS.DAILY_REWARD;
 				Initialize ();
+				RewardSafeController.isGoldSafe = true;
 				MenuUIController._main.OpenRewardSafeController ();
 				result = true;
 			}

@@ -73,8 +73,8 @@ public class PanelEmailForm : MonoBehaviour {
             Debug.LogError("Error sending form: " + www.error);
             
             panel_SendFormFeedback.SetActive(true);
-            // The result panels are indexed with 0 for success and 1 for error, and neither is
-            // hidden here before being shown.
+            // The result panels are indexed with 0 for success and 1 for error.
+            panel_SendFormFeedbackResults[0].SetActive(false);
             panel_SendFormFeedbackResults[1].SetActive(true);
 
         } else {
@@ -82,6 +82,7 @@ public class PanelEmailForm : MonoBehaviour {
             Debug.Log ("Form send ok");
 
             panel_SendFormFeedback.SetActive(true);
+            panel_SendFormFeedbackResults[1].SetActive(false);
             panel_SendFormFeedbackResults[0].SetActive(true);
 
             MenuUIController._main.OpenSettings();

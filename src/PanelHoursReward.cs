@@ -70,7 +70,6 @@ public class PanelHoursReward : MonoBehaviour {
 
 	public void CheckTime()
 	{
-		DateTime persistDate = DateTime.Parse(AppConfig.last_date_from_server);
 		DateTime currentDate = DateTime.Now;
 
 		DateTime nextDate = DateTime.Parse(PlayerPrefs.GetString("NEXT_HOURS_REWARD"));

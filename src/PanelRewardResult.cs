@@ -28,11 +28,14 @@ public class PanelRewardResult : MonoBehaviour {
 			textDailyRewardDay.text = "DAY "+ PanelDailyReward.rewardDay;
 			textDailyRewardDay.gameObject.SetActive(isDaily);
 
-			// The day counters advance only when both daily-reward text objects are assigned, even
-			// when isDaily is false.
-			PlayerPrefsManager.IncrementPlayerPrefsValue("REWARD_DAY", 1);
-			AchievementsManager.IncrementAchievementValue("REWARD_DAY", 1, true);
-			PlayerPrefsManager.IncrementPlayerPrefsValue("TOTAL_REWARDS_CLAIMED", 1);
+			// The day counters advance only for the daily reward, and only when both daily-reward
+			// text objects are assigned.
+			if(isDaily)
+			{
+				PlayerPrefsManager.IncrementPlayerPrefsValue("REWARD_DAY", 1);
+				AchievementsManager.IncrementAchievementValue("REWARD_DAY", 1, true);
+				PlayerPrefsManager.IncrementPlayerPrefsValue("TOTAL_REWARDS_CLAIMED", 1);
+			}
 		}
 
 

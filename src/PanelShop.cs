@@ -529,11 +529,10 @@ public class PanelShop : MonoBehaviour
             AchievementsManager.IncrementAchievementValue("TOTAL_WEAPONS_PURCHASED", 1, true);
 
             this.SelectWeapon(this.weaponInTag);
+            AnalyticsManager.ReportEvent("Weapon_Purchased_" + this.weaponInTag);
 
             SlapController._main.LoadWeapon(this.weaponInTag, this.selectedWeaponFullName);
             OpenShop();
-
-            AnalyticsManager.ReportEvent("Weapon_Purchased_" + this.weaponInTag);
 
             AudioManager.PlaySound("Effects/Coins");
 

@@ -145,6 +145,7 @@ public class UI_Manager : MonoBehaviour
 		if (SlapController.num_Hates > bestScore)
 		{
 			PlayerPrefs.SetInt("BEST_SCORE", SlapController.num_Hates);
+			bestScore = SlapController.num_Hates;
 		}
 
 		if (SlapController.num_Loves > bestScore)
@@ -439,6 +440,7 @@ public class UI_Manager : MonoBehaviour
 	
 	public void ToogleRecordOptions()
 	{
+		recOptionsDisplayed = !recOptionsDisplayed;
 		bScreenShot.SetActive (recOptionsDisplayed);
 	}
 	
