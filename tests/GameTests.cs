@@ -20,7 +20,7 @@ public class GameTests
         return host;
     }
 
-    static int SeedFor(Func<int, bool> firstRoll) { return Enumerable.Range(0, 1000).First(s => firstRoll(new System.Random(s).Next(0, 100))); }
+    static int SeedFor(Func<System.Random, bool> rolls) { return Enumerable.Range(0, 1000).First(s => rolls(new System.Random(s))); }
 
     [Fact]
     public void SlapsAddDamageCoinsAndMeterAndShowOnScreen()
@@ -79,10 +79,10 @@ public class GameTests
             int hate = UserManager.user.currency_hate, love = UserManager.user.currency_love;
             host.Execute("tap KnockOutSafeButton.SelectSafe 1");
             Assert.Equal(1, safes.allSafes.Count(s => s.gameObject.activeSelf));
-            UnityEngine.Random.InitState(SeedFor(roll => roll < 40));
+            UnityEngine.Random.InitState(SeedFor(r => r.Next(0, 100) < 40 && r.Next(0, 100) <= 80));
             host.Execute("tap KnockOutSafeButton.SelectSafe");
             Assert.Equal("OOOOPS!", safes.textTitle.text);
-            Assert.True(UserManager.user.currency_love < love || UserManager.user.currency_hard == 0);
+            Assert.True(UserManager.user.currency_love < love);
             host.Execute("tap KnockOutSafeController.RequestForDoubleOrAvoidReward");
             host.Wait(0.2f);
             Assert.Equal("PHEW!", safes.textTitle.text);
@@ -104,7 +104,7 @@ public class GameTests
             for (int i = 0; i < 50; i++) host.Execute("key LeftArrow");
             host.Wait(3.8f);
             int hate = UserManager.user.currency_hate, love = UserManager.user.currency_love, gems = UserManager.user.currency_hard;
-            UnityEngine.Random.InitState(SeedFor(roll => roll >= 40));
+            UnityEngine.Random.InitState(SeedFor(r => r.Next(0, 100) >= 40));
             host.Execute("tap KnockOutSafeButton.SelectSafe");
             host.Execute("tap KnockOutSafeButton.SelectSafe");
             KnockOutSafeController safes = UI_Manager._main.knockOutSafeController;
@@ -156,7 +156,8 @@ public class GameTests
             others.AddField("character_id", "1");
             others.AddField("hate", 100);
             others.AddField("love", 7);
-            Assert.Equal("OK", new WWW(host.server.Url + "query.php", others).text);
+            new WWW(host.server.Url + "query.php", others);
+            host.Frames(1);
             host.server.down = true;
             host.Execute("swipe left");
             host.Execute("swipe left");
@@ -196,6 +197,10 @@ public class GameTests
     {
         using (Host host = StartMatch())
         {
+            host.Execute("tap UI_Manager.ToogleRecordOptions");
+            Assert.True(UI_Manager._main.bScreenShot.activeSelf);
+            host.Execute("tap UI_Manager.ToogleRecordOptions");
+            Assert.False(UI_Manager._main.bScreenShot.activeSelf);
             host.Execute("tap ScreenShootController.StartSnapshotCountDown");
             ScreenShootController shots = SlapController._main.screenShootController;
             Assert.Equal("3", shots.textSeconds.text);
@@ -223,11 +228,12 @@ public class GameTests
         using (Host host = StartMatch())
         {
             host.Execute("swipe left");
+            host.Execute("swipe left");
             host.Execute("key Escape");
             Assert.True(UI_Manager._main.panel_GoMenu.activeSelf);
             Assert.False(SlapController.CAN_PLAY);
             host.Wait(0.5f);
-            Assert.Equal("1", UI_Manager._main.panelBackMenu.textValueHate.text);
+            Assert.Equal("2", UI_Manager._main.panelBackMenu.textValueHate.text);
             Assert.Equal("LEVEL 0", UI_Manager._main.panelBackMenu.textUserLevel.text);
 
             host.Execute("tap PanelBackMenu.GenerateRandomReward");
@@ -246,10 +252,14 @@ public class GameTests
             Assert.False(UI_Manager._main.panel_GoMenu.activeSelf);
             Assert.True(SlapController.CAN_PLAY);
 
+            SlapController._main.LoadWeapon("Love_ThumbUp", "Thumbs Up");
+            host.Execute("swipe left");
             host.Execute("tap UI_Manager.GoToMenu");
             host.Wait(4);
             Assert.Equal("Menu", Engine.sceneName);
-            Assert.Equal(1, PlayerPrefs.GetInt("BEST_SCORE"));
+            Assert.Equal(2, PlayerPrefs.GetInt("BEST_SCORE"));
+            host.Wait(11);
+            Assert.Equal("Global Total\n3", MenuUIController._main.text_TotalGlobalHateAndLove.text);
             Assert.Equal(PlayerPrefs.GetInt("TOTAL_HATE_COINS"), host.server.scores["Guest1"].scores[2]);
             Assert.Equal(SlapController.numGlobal_Hates, Characters._characters.First(c => c.tag == SlapController.characterIn.tag).hate);
         }
@@ -280,6 +290,7 @@ public class GameTests
             Quaternion sunBefore = sun.localRotation, cubeBefore = cube.localRotation;
             Vector3 cameraBefore = SlapController._main.camera.transform.position;
             host.Execute("swipe left");
+            Assert.True(RenderSettings.ambientSkyColor.r > 0.5f && RenderSettings.ambientSkyColor.g < RenderSettings.ambientSkyColor.r);
             host.Wait(1);
             Assert.NotEqual(sunBefore.z, sun.localRotation.z);
             Assert.NotEqual(cubeBefore.z, cube.localRotation.z);

@@ -11,6 +11,14 @@ public class LeaderboardTests
         host.server.scores["fb_ana_alice"] = new GameServer.GameServer.Score { name = "Ana Alice", scores = Enumerable.Repeat(55, 6).ToArray(), os = 1 };
     }
 
+    static void OpenFriendsRanking(Host host)
+    {
+        host.Execute("tap MenuUIController.OpenLeadboards");
+        host.Execute("tap PanelLeadboard.LoadRanking 1");
+        host.Execute("tap PanelLeadboard.SwitchToFriendsResults");
+        host.Wait(0.5f);
+    }
+
     [Fact]
     public void RankingsShowTheTopFiftyTheUsersScoreAndPlace()
     {
@@ -51,11 +59,7 @@ public class LeaderboardTests
             host.Execute("tap PanelLeadboard.GoBack");
             Assert.True(MenuUIController._main.panel_Home.activeSelf);
 
-            host.server.down = true;
-            host.Execute("tap MenuUIController.OpenLeadboards");
-            host.Execute("tap PanelLeadboard.LoadRanking 1");
-            host.Wait(0.5f);
-            Assert.True(MenuUIController._main.panel_NoInternet.activeSelf);
+            TestHost.AssertNoInternet(host, "tap MenuUIController.OpenLeadboards", "tap PanelLeadboard.LoadRanking 1");
             Assert.True(panel.panel_Menu.activeSelf);
         }
     }
@@ -71,10 +75,7 @@ public class LeaderboardTests
             host.Wait(0.2f);
             Assert.True(host.server.scores.ContainsKey("Guest1"));
 
-            host.Execute("tap MenuUIController.OpenLeadboards");
-            host.Execute("tap PanelLeadboard.LoadRanking 1");
-            host.Execute("tap PanelLeadboard.SwitchToFriendsResults");
-            host.Wait(0.5f);
+            OpenFriendsRanking(host);
             Assert.True(UserManager.user.facebookLinked);
             Assert.Equal("Alice", UserManager.user.online_name);
             Assert.Equal("fb_alice", PlayerPrefs.GetString("USER_FB_ID"));
@@ -104,10 +105,7 @@ public class LeaderboardTests
     {
         using (Host host = TestHost.StartInMenu())
         {
-            host.Execute("tap MenuUIController.OpenLeadboards");
-            host.Execute("tap PanelLeadboard.LoadRanking 1");
-            host.Execute("tap PanelLeadboard.SwitchToFriendsResults");
-            host.Wait(0.5f);
+            OpenFriendsRanking(host);
             Assert.False(UserManager.user.facebookLinked);
             Assert.Equal("Guest1", UserManager.user.online_name);
             Assert.Equal(PanelLeadboard.SearchType.World, PanelLeadboard._main.searchType);

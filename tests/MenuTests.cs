@@ -78,6 +78,8 @@ public class MenuTests
             Assert.Equal(MenuController.characterIn.versionControl, PlayerPrefs.GetInt("vc_" + tag));
             Assert.False(MenuUIController._main.panel_Downloading.activeSelf);
             Assert.Equal(64, MenuUIController._main.characterInThumb.sprite.texture.width);
+            MenuCharacterButton button = PanelHome._main.charactersButtons.First(b => b.characterClass.tag == tag);
+            Assert.Equal(64, button.transform.Find("Thumb").GetComponent<UnityEngine.UI.Image>().sprite.texture.width);
 
             host.Execute("tap MenuController.TapOnCharacterForDownloadOrPlay");
             Assert.Equal("Loading", Engine.sceneName);
@@ -110,8 +112,13 @@ public class MenuTests
         using (Host host = TestHost.StartInMenu())
         {
             MenuController menu = MenuController._main;
+            host.Execute("tap MenuCharacterButton.OnClick 0");
             host.Execute("tap MenuController.ToogleFavourite");
             Assert.True(PlayerPrefsManager.CheckIfCharacterIsFavourite(SlapController.characterIn.tag));
+            Assert.Same(menu.bFavourites[0], menu.bFavourite.sprite);
+            host.Execute("tap MenuCharacterButton.OnClick 1");
+            Assert.Same(menu.bFavourites[1], menu.bFavourite.sprite);
+            host.Execute("tap MenuCharacterButton.OnClick 0");
             Assert.Same(menu.bFavourites[0], menu.bFavourite.sprite);
             host.Execute("tap PanelHome.GetCharacters_Favourites");
             Assert.Single(PanelHome._main.charactersButtons);
@@ -154,20 +161,9 @@ public class MenuTests
     {
         using (Host host = TestHost.StartInMenu())
         {
-            StringWriter output = new StringWriter();
-            TextWriter was = Console.Out;
-            Console.SetOut(output);
-            try
-            {
-                host.Execute("tap MenuController.ShareCharacterOnSocial");
-                host.Execute("tap MenuController.ShowCharacterWebInfo");
-                host.Execute("tap MenuController.Open_Policy");
-                host.Execute("tap MenuController.Open_NominateCharacter");
-                host.Execute("tap MenuController.RateApp");
-            }
-            finally { Console.SetOut(was); }
+            string text = TestHost.Output(host, "tap MenuController.ShareCharacterOnSocial", "tap MenuController.ShowCharacterWebInfo",
+                "tap MenuController.Open_Policy", "tap MenuController.Open_NominateCharacter", "tap MenuController.RateApp");
             Characters.Character c = SlapController.characterIn;
-            string text = output.ToString();
             Assert.Contains("Share: Join the fun and play with " + c.name, text);
             Assert.Contains("url: " + AppConfig.url_bio + "?c=" + c.id, text);
             Assert.Contains("OpenURL: " + AppConfig.url_bio + "?c=" + c.id + "&from=app", text);

@@ -109,6 +109,7 @@ public class OnlineTests
             Assert.InRange(int.Parse(preGame.player1.player_Bet.text), 0, 1);
             host.Wait(8);
             Assert.Equal("Game", Engine.sceneName);
+            OnlineGameController.arenaSettings.botMinimumSlapSpeed = OnlineGameController.arenaSettings.botMaximumSlapSpeed = 0;
             Assert.Equal(SlapController.WEAPON_TYPES.LOVE, SlapController.weaponType);
             Assert.True(UI_Manager._main.panelOnlineMode.activeSelf);
             Assert.Equal(50, SlapController.knockOutObjective);
@@ -122,17 +123,10 @@ public class OnlineTests
             OnlineGameController online = TestHost.Find<OnlineGameController>();
             Assert.True(online.panelEndScreen.activeSelf);
             Assert.Equal("Guest1", online.panelEndScreen_Name_Me.text);
-            if (OnlineGameController.imWinner)
-            {
-                Assert.Equal(25, UserManager.user.currency_hard);
-                Assert.Equal(3, UserManager.GetUserArenaTrophies(1));
-                Assert.True(online.panelOnlineEndScreen.playerWinnerText_Me.activeSelf);
-            }
-            else
-            {
-                Assert.Equal(15, UserManager.user.currency_hard);
-                Assert.True(online.panelOnlineEndScreen.playerWinnerText_Enemy.activeSelf);
-            }
+            Assert.True(OnlineGameController.imWinner);
+            Assert.Equal(25, UserManager.user.currency_hard);
+            Assert.Equal(3, UserManager.GetUserArenaTrophies(1));
+            Assert.True(online.panelOnlineEndScreen.playerWinnerText_Me.activeSelf);
 
             host.Execute("tap UI_Manager.GoToMenuAtOnlineGamePanel");
             host.Wait(4);
@@ -160,18 +154,20 @@ public class OnlineTests
     {
         using (Host host = StartInArenas(20))
         {
-            PlayerPrefs.SetInt("ArenaTrophies1", 5);
+            PlayerPrefs.SetInt("ArenaTrophies1", 1);
             host.Execute("tap PanelArenaUI.SelectArena");
             host.Wait(21);
             Assert.Equal("Game", Engine.sceneName);
             OnlineGameController.arenaSettings.botMinimumSlapSpeed = OnlineGameController.arenaSettings.botMaximumSlapSpeed = 0;
             host.Wait(6);
             Assert.Equal(15, UserManager.user.currency_hard);
-            Assert.Equal(3, UserManager.GetUserArenaTrophies(1));
+            Assert.Equal(0, UserManager.GetUserArenaTrophies(1));
+            int enemyTrophies = OnlineGameController.userEnemy.online_trophies;
             host.Wait(31);
             Assert.True(OnlineGameController.isDraw);
             Assert.Equal(20, UserManager.user.currency_hard);
-            Assert.Equal(5, UserManager.GetUserArenaTrophies(1));
+            Assert.Equal(1, UserManager.GetUserArenaTrophies(1));
+            Assert.Equal(enemyTrophies, OnlineGameController.userEnemy.online_trophies);
             Assert.True(TestHost.Find<OnlineGameController>().panelOnlineEndScreen.textDraw.activeSelf);
         }
     }
@@ -232,6 +228,7 @@ public class OnlineTests
         {
             PhotonPlayer bob = JoinBob(host, "");
             host.Wait(16);
+            while (OnlineGameController.timerCountDownValue > 2) host.Frames(1);
             bob.SendRpc("ReceiveEnemyFinished", "1.5", "50");
             host.Wait(3.5f);
             Assert.False(OnlineGameController.imWinner);
@@ -241,6 +238,25 @@ public class OnlineTests
             PhotonNetwork.DropConnection();
             host.Frames(2);
             Assert.True(TestHost.Find<OnlineGameController>().panelImDisconnected.activeSelf);
+        }
+    }
+
+    [Fact]
+    public void TheOpponentLeavingBeforeTheStartMovesNothingAndTheMatchNeverStarts()
+    {
+        using (Host host = StartInArenas(20))
+        {
+            PhotonPlayer bob = JoinBob(host, "");
+            host.Wait(11);
+            Assert.Equal("Game", Engine.sceneName);
+            Assert.NotEqual(OnlineGameController.OnlineGameStates.INGAME, OnlineGameController.onlineGameState);
+            PhotonNetwork.RemoveRemotePlayer(bob);
+            host.Wait(8);
+            Assert.Equal(OnlineGameController.OnlineGameStates.FINISH, OnlineGameController.onlineGameState);
+            Assert.True(TestHost.Find<OnlineGameController>().panelEndScreen.activeSelf);
+            Assert.False(SlapController.CAN_PLAY);
+            Assert.Equal(20, UserManager.user.currency_hard);
+            Assert.Equal(0, UserManager.GetUserArenaTrophies(1));
         }
     }
 }

@@ -20,6 +20,8 @@ public class RewardsTests
             Assert.Equal("1", panel.text_LevelCompleted.text);
             Assert.Equal(new[] { "500 COINS", "5 GEMS" }, panel.rewardsPerLevel.Select(r => r.name));
             host.Execute("tap PanelLevelUpButton.OnClick 1");
+            CustomItemsManager.InitializeCustomItems(false);
+            foreach (CustomItemsManager.CustomItem locked in CustomItemsManager.customItems.Skip(1)) PlayerPrefs.SetInt("Item_" + locked.name, 1);
             host.Execute("tap PanelLevelUp.ConfirmReward");
             Assert.Equal(5, UserManager.user.currency_hard);
             Assert.True(PlayerPrefs.HasKey("LevelUp_0"));
@@ -27,7 +29,9 @@ public class RewardsTests
             host.Wait(1);
             Assert.True(panel.gameObject.activeSelf);
             Assert.Equal("2", panel.text_LevelCompleted.text);
-            Assert.All(panel.rewardsPerLevel, r => Assert.Equal(PanelLevelUp.LevelUpRewardTypes.Items, r.rewardType));
+            Assert.Equal(PanelLevelUp.LevelUpRewardTypes.Items, panel.rewardsPerLevel[0].rewardType);
+            Assert.Null(panel.rewardsPerLevel[1]);
+            Assert.Single(panel.gridLayout.GetComponentsInChildrenActive());
             string item = panel.rewardsPerLevel[0].thumbName;
             host.Execute("tap PanelLevelUpButton.OnClick 0");
             host.Execute("tap PanelLevelUp.ConfirmReward");
@@ -65,10 +69,13 @@ public class RewardsTests
             Assert.True(PlayerPrefs.HasKey("LAST_DAILY_REWARD"));
             Assert.False(MenuUIController._main.rewardSafeController.gameObject.activeSelf);
 
-            host.server.Advance(TimeSpan.FromHours(25));
+            host.server.Advance(TimeSpan.FromHours(72));
             Front(host);
             RewardSafeController safe = MenuUIController._main.rewardSafeController;
             Assert.True(safe.gameObject.activeSelf && RewardSafeController.isGoldSafe);
+            PanelDailyReward daily = MenuController._main._PanelDailyReward;
+            Assert.Same(daily.sprite_iconStates[1], daily.icons_gifts[0].sprite);
+            Assert.Same(daily.sprite_iconStates[0], daily.icons_gifts[1].sprite);
             host.Wait(1.2f);
             host.Execute("click");
             PanelRewardResult result = MenuUIController._main.panel_RewardResult;
@@ -103,6 +110,10 @@ public class RewardsTests
             Assert.False(hours.panel_Collect.activeSelf);
             Assert.StartsWith("02:59", hours.panel_TextRemaining.text);
 
+            host.server.down = true;
+            Front(host);
+            host.server.down = false;
+            int day = PlayerPrefs.GetInt("REWARD_DAY");
             PlayerPrefs.SetString("NEXT_HOURS_REWARD", DateTime.Now.AddMinutes(-1).ToString());
             host.Wait(1.1f);
             Assert.True(hours.panel_Collect.activeSelf);
@@ -120,6 +131,8 @@ public class RewardsTests
             DateTime next = DateTime.Parse(PlayerPrefs.GetString("NEXT_HOURS_REWARD"));
             Assert.InRange((next - DateTime.Now).TotalMinutes, 178, 181);
             Assert.False(hours.panel_Collect.activeSelf);
+            Assert.Equal(day, PlayerPrefs.GetInt("REWARD_DAY"));
+            Assert.Equal(1, PlayerPrefs.GetInt("TOTAL_REWARDS_CLAIMED"));
         }
     }
 
@@ -163,28 +176,34 @@ public class RewardsTests
     [Fact]
     public void AchievementsLevelUpFromPlayAndAreSaved()
     {
-        using (Host host = TestHost.StartInMenu())
+        string data = TestHost.NewDataDir();
+        System.IO.Directory.CreateDirectory(data);
+        System.IO.File.WriteAllText(System.IO.Path.Combine(data, "achievements.sma"), "[{\"tag\":\"TOTAL_KNOCKOUTS\",\"level\":1,\"value\":100}]");
+        using (Host host = TestHost.Start(data))
         {
+            host.Wait(8);
             AchievementsManager achievements = MenuController._main.achievementsManager;
-            Assert.False(achievements.notificationIcon.activeSelf);
-            UserManager.AddCurrency(600, UserManager.Currencies.Hate, true);
-            AchievementsManager.IncrementAchievementValue("TOTAL_KNOCKOUTS", 100);
-            AchievementsManager.SaveAchievementsOnLocal();
-            achievements.InitializeAchievements();
-            host.Frames(1);
-            AchievementsManager.AchievementClass coins = achievements.achievements.First(a => a.PlayerPref_ID == "TOTAL_HATE_COINS");
             AchievementsManager.AchievementClass knockouts = achievements.achievements.First(a => a.PlayerPref_ID == "TOTAL_KNOCKOUTS");
-            Assert.Equal(2, coins.currentLevel);
             Assert.Equal(6, knockouts.currentLevel);
             Assert.True(knockouts.completed);
-            Assert.True(achievements.notificationIcon.activeSelf);
+            Assert.Equal("1 / 10", achievements.text_NumAchievements.text);
             Assert.Equal(achievements.achievements.Length, achievements.gridLayout.transform.childCount);
             AchievementButton button = achievements.gridLayout.transform.GetChild(0).GetComponent<AchievementButton>();
             Assert.Equal("Slap 100 times", button.textDescription.text);
 
-            achievements.InitializeAchievements();
-            Assert.Equal("1 / 10", achievements.text_NumAchievements.text);
-            Assert.Contains("\"tag\":\"TOTAL_KNOCKOUTS\",\"level\":6", LocalStorage.ReadLocalFile("achievements.sma"));
+            host.Execute("tap MenuController.CollectFreeGemsOnce");
+            host.server.Advance(TimeSpan.FromHours(25));
+            Front(host);
+            host.Wait(1.2f);
+            host.Execute("click");
+            host.Execute("tap PanelRewardResult.CollectReward");
+            host.Frames(1);
+            Assert.Equal(2, achievements.achievements.First(a => a.PlayerPref_ID == "REWARD_DAY").currentLevel);
+            Assert.Equal(50, achievements.achievements.First(a => a.PlayerPref_ID == "TOTAL_HATE_COINS").currentValue);
+            string saved = LocalStorage.ReadLocalFile("achievements.sma");
+            Assert.Contains("\"tag\":\"TOTAL_HATE_COINS\",\"level\":1,\"value\":50", saved);
+            Assert.Contains("\"tag\":\"TOTAL_GEMS\",\"level\":1,\"value\":5", saved);
+            Assert.Contains("\"tag\":\"TOTAL_KNOCKOUTS\",\"level\":6", saved);
         }
     }
 
@@ -209,7 +228,7 @@ public class RewardsTests
             Assert.Equal(0, PlayerPrefs.GetInt("NOTIFICATIONS_ENABLED"));
             Assert.Same(settings.toogle_Off, settings.bToogle_Notifications.sprite);
             Assert.Empty(NotificationManager.scheduled);
-            NotificationsManager.CreateLocalNotification("later", 10);
+            host.Execute("tap PanelHoursReward.GenerateNextReward");
             Assert.Empty(NotificationManager.scheduled);
             host.Execute("tap PanelSettings.ToogleNotifications");
             host.Execute("tap PanelSettings.ToogleMusic");
@@ -231,19 +250,23 @@ public class RewardsTests
             Assert.Empty(host.server.emails);
 
             foreach (UnityEngine.UI.InputField f in form.inputFields) f.text = "some text";
+            System.Reflection.FieldInfo link = typeof(PanelEmailForm).GetField("urlLink", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            string url = (string)link.GetValue(form);
+            link.SetValue(form, AppConfig.url_php + "missing.php");
             host.Execute("tap PanelEmailForm.TrySendForm");
             host.Wait(1);
+            Assert.True(form.panel_SendFormFeedbackResults[1].activeSelf);
+            link.SetValue(form, url);
+            host.Execute("tap PanelEmailForm.TrySendForm");
+            host.Wait(1);
+            Assert.False(form.panel_SendFormFeedbackResults[1].activeSelf);
             Assert.Single(host.server.emails);
             Assert.Equal("feedback", host.server.emails[0]["mail"]);
             Assert.Equal("some+text", host.server.emails[0]["message"]);
             Assert.True(form.panel_SendFormFeedbackResults[0].activeSelf);
             Assert.True(MenuUIController._main.panel_Settings.activeSelf);
 
-            host.Execute("tap MenuUIController.OpenSettings_Feedback");
-            host.server.down = true;
-            host.Execute("tap PanelEmailForm.TrySendForm");
-            host.Wait(1);
-            Assert.True(MenuUIController._main.panel_NoInternet.activeSelf);
+            TestHost.AssertNoInternet(host, "tap MenuUIController.OpenSettings_Feedback", "tap PanelEmailForm.TrySendForm");
             Assert.Single(host.server.emails);
         }
     }

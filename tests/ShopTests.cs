@@ -4,14 +4,21 @@ using Xunit;
 
 public class ShopTests
 {
+    /// <summary>A single match with the shop opened by that button.</summary>
+    static Host StartInShop(string open, PanelShop.ShopCategories category)
+    {
+        Host host = GameTests.StartMatch();
+        host.Execute("tap UI_Manager." + open);
+        Assert.Equal(category, PanelShop._main.currentShopCategory);
+        return host;
+    }
+
     [Fact]
     public void WeaponsUpgradeUnlockByLevelAndArePurchasedIntoTheMatch()
     {
-        using (Host host = GameTests.StartMatch())
+        using (Host host = StartInShop("ShowStore", PanelShop.ShopCategories.WeaponsHate))
         {
-            host.Execute("tap UI_Manager.ShowStore");
             PanelShop shop = PanelShop._main;
-            Assert.Equal(PanelShop.ShopCategories.WeaponsHate, shop.currentShopCategory);
             Assert.Equal(UserManager.Currencies.Hate, shop.currency);
             Assert.Equal("HAND SLAP", shop.detailName.text);
             Assert.Equal("Lvl 0", shop.detailCurrentLevel.text);
@@ -42,7 +49,7 @@ public class ShopTests
             host.Execute("tap PanelShop.PurchaseElement");
             Assert.False(PlayerPrefs.HasKey("LEVEL_Hate_Pan"));
             UserManager.AddCurrency(2500, UserManager.Currencies.Hate, false);
-            host.Execute("tap PanelShop.PurchaseElement");
+            Assert.Contains("Analytics event: Weapon_Purchased_Hate_Pan", TestHost.Output(host, "tap PanelShop.PurchaseElement"));
             Assert.Equal(0, PlayerPrefs.GetInt("LEVEL_Hate_Pan", -1));
             Assert.Equal(100, UserManager.user.currency_hate);
             Assert.Equal("Frying Pan", SlapController._main.weaponInName);
@@ -69,11 +76,9 @@ public class ShopTests
     [Fact]
     public void BackgroundsAreSetOrBoughtForRisingGemPrices()
     {
-        using (Host host = GameTests.StartMatch())
+        using (Host host = StartInShop("ShowStoreBackgrounds", PanelShop.ShopCategories.Backgrounds))
         {
-            host.Execute("tap UI_Manager.ShowStoreBackgrounds");
             PanelShop shop = PanelShop._main;
-            Assert.Equal(PanelShop.ShopCategories.Backgrounds, shop.currentShopCategory);
             Assert.Equal("LIVING ROOM", shop.detailName.text);
             Assert.True(shop.bSelect.activeSelf);
 

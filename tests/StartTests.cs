@@ -8,15 +8,17 @@ public class StartTests
     {
         using (Host host = TestHost.Start())
         {
+            for (int i = 0; i < 40000; i++) host.server.devices["device" + i] = "";
             host.Wait(2.5f);
             Assert.Equal("LogIn", Engine.sceneName);
             host.Wait(5);
             Assert.Equal("Menu", Engine.sceneName);
-            Assert.Equal("1", UserManager.user.id);
+            Assert.Equal("40001", UserManager.user.id);
+            Assert.Equal(40001, AppConfig.totalUsersNumber);
             Assert.Equal(5, Characters._characters.Length);
             Assert.Equal(1, PlayerPrefs.GetInt("FIRST_TIME"));
             string screen = host.Screen();
-            Assert.Contains("home_text_id: 1", screen);
+            Assert.Contains("home_text_id: 40001", screen);
             Assert.Contains("home_text_deviceId: " + UserManager.deviceId, screen);
             Assert.Contains("home_text_hard: 0", screen);
             Assert.Equal(0, Engine.exceptionCount);

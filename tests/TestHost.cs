@@ -40,6 +40,26 @@ public static class TestHost
         return host;
     }
 
+    /// <summary>With the server down, the commands end on the no-internet panel.</summary>
+    public static void AssertNoInternet(Host host, params string[] commands)
+    {
+        host.server.down = true;
+        foreach (string command in commands) host.Execute(command);
+        host.Wait(1);
+        Assert.True(MenuUIController._main.panel_NoInternet.activeSelf);
+    }
+
+    /// <summary>What the commands print.</summary>
+    public static string Output(Host host, params string[] commands)
+    {
+        StringWriter output = new StringWriter();
+        TextWriter was = Console.Out;
+        Console.SetOut(output);
+        try { foreach (string command in commands) host.Execute(command); }
+        finally { Console.SetOut(was); }
+        return output.ToString();
+    }
+
     public static T Find<T>() where T : Component
     {
         return Engine.Objects.Select(o => o.GetComponent<T>()).FirstOrDefault(c => c != null);

@@ -10,12 +10,12 @@ namespace Facebook.Unity
 {
     public delegate void InitDelegate();
     public delegate void FacebookDelegate<T>(T result) where T : IResult;
-    public enum HttpMethod { GET, POST }
+    public enum HttpMethod { GET }
 
     public interface IResult { string Error { get; } bool Cancelled { get; } string RawResult { get; } }
     public interface ILoginResult : IResult { }
     public interface IGraphResult : IResult { Texture2D Texture { get; } }
-    public interface IAppRequestResult : IResult { IEnumerable<string> To { get; } }
+    public interface IAppRequestResult : IResult { }
 
     class Result : ILoginResult, IGraphResult, IAppRequestResult
     {
@@ -23,7 +23,6 @@ namespace Facebook.Unity
         public bool Cancelled { get; set; }
         public string RawResult { get; set; }
         public Texture2D Texture { get; set; }
-        public IEnumerable<string> To { get; set; }
     }
 
     public static class FB
@@ -68,7 +67,7 @@ namespace Facebook.Unity
         public static void AppRequest(string message, IEnumerable<string> to = null, IEnumerable<object> filters = null, IEnumerable<string> excludeIds = null,
             int? maxRecipients = null, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
         {
-            Result r = IsLoggedIn ? new Result { To = FriendNames.Select(Id).ToList(), RawResult = "{\"request\":\"1\"}" } : new Result { Cancelled = true };
+            Result r = IsLoggedIn ? new Result { RawResult = "{\"request\":\"1\"}" } : new Result { Cancelled = true };
             Debug.Log("Facebook app request: " + message);
             Engine.RunNextFrame(() => callback?.Invoke(r));
         }

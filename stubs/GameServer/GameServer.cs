@@ -27,10 +27,9 @@ namespace GameServer
         readonly object sync = new object();
         readonly JArray characters;
         readonly string phrases;
-        readonly Dictionary<string, string> devices = new Dictionary<string, string>();
+        public readonly Dictionary<string, string> devices = new Dictionary<string, string>();
         public readonly Dictionary<string, Score> scores = new Dictionary<string, Score>();
         public readonly List<NameValueCollection> emails = new List<NameValueCollection>();
-        public readonly Dictionary<string, NameValueCollection> currencies = new Dictionary<string, NameValueCollection>();
         TimeSpan clockOffset;
 
         public string Url { get; private set; }
@@ -84,7 +83,7 @@ namespace GameServer
                 string file = path.Substring("characters/".Length);
                 string tag = file.EndsWith(".png") ? file.Substring(0, file.Length - 4) : file;
                 if (!characters.Any(c => (string)c["tag"] == tag)) { Reply(ctx, 404, new byte[0], "text/plain"); return; }
-                if (file.EndsWith(".png")) Reply(ctx, 200, Png(64, 96, tag.GetHashCode()), "image/png");
+                if (file.EndsWith(".png")) Reply(ctx, 200, Png(64, 96, tag.Aggregate(17, (hash, c) => hash * 31 + c)), "image/png");
                 else Reply(ctx, 200, Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(new
                 {
                     name = "Character",
@@ -129,13 +128,17 @@ namespace GameServer
                 case "add_slaps":
                     JObject ch = Character(q["character_id"]);
                     if (ch == null) return "KO";
-                    ch["hate"] = (int)ch["hate"] + int.Parse(q["hate"] ?? "0");
-                    ch["love"] = (int)ch["love"] + int.Parse(q["love"] ?? "0");
+                    foreach (string side in new[] { "hate", "love" })
+                    {
+                        int slaps = int.Parse(q[side] ?? "0");
+                        ch[side] = (int)ch[side] + slaps;
+                        ch["trending_" + side] = (int)ch["trending_" + side] + slaps;
+                    }
                     return "OK";
                 case "get_slaps":
                     JObject c = Character(q["character_id"]);
                     return c == null ? "KO" : "OK" + JsonConvert.SerializeObject(new { hate = (int)c["hate"], love = (int)c["love"] });
-                case "save_user_currencies": currencies[q["user_id"] ?? ""] = q; return "OK";
+                case "save_user_currencies": return "OK";
             }
             return null;
         }
@@ -150,7 +153,8 @@ namespace GameServer
                 case "SUBMIT":
                     scores[fbId] = new Score
                     {
-                        name = q["facebookName"],
+                        // The game escapes the name before posting it.
+                        name = HttpUtility.UrlDecode(q["facebookName"]),
                         scores = Boards.Select(b => int.TryParse(q[b], out int v) ? v : 0).ToArray(),
                         os = int.TryParse(q["OS"], out int os) ? os : 0,
                     };

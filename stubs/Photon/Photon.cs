@@ -8,9 +8,9 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
-public enum ConnectionState { Disconnected, Connecting, Connected, Disconnecting, InitializingApplication }
-public enum DisconnectCause { DisconnectByServer, DisconnectByClientTimeout, ExceptionOnConnect, InternalReceiveException }
-public enum PhotonTargets { All, Others, MasterClient, AllBuffered, OthersBuffered, AllViaServer }
+public enum ConnectionState { Disconnected, Connecting, Connected }
+public enum DisconnectCause { DisconnectByClientTimeout }
+public enum PhotonTargets { All, Others }
 
 [AttributeUsage(AttributeTargets.Method)] public sealed class PunRPC : Attribute { }
 
@@ -22,17 +22,15 @@ public class RoomInfo
 {
     public string Name { get; internal set; }
     public bool IsOpen { get; internal set; } = true;
-    public byte MaxPlayers { get; internal set; }
     internal readonly List<PhotonPlayer> players = new List<PhotonPlayer>();
-    public int PlayerCount { get { return players.Count; } }
 }
 
 public class Room : RoomInfo { }
 
 public class PhotonPlayer
 {
-    public string NickName { get; internal set; }
-    public bool IsLocal { get; internal set; }
+    internal string NickName;
+    internal bool IsLocal;
     internal Action<string, object[]> onRpc;
     /// <summary>Receives what this remote player was sent (test hook).</summary>
     public readonly List<string> received = new List<string>();
@@ -46,11 +44,8 @@ public class PhotonView : MonoBehaviour
 {
     public void RPC(string methodName, PhotonTargets target, params object[] parameters)
     {
-        if (target == PhotonTargets.All || target == PhotonTargets.AllBuffered || target == PhotonTargets.AllViaServer) PhotonView.Invoke(this, methodName, parameters);
-        if (target == PhotonTargets.MasterClient && PhotonNetwork.isMasterClient) PhotonView.Invoke(this, methodName, parameters);
-        if (target == PhotonTargets.All || target == PhotonTargets.Others || target == PhotonTargets.AllBuffered || target == PhotonTargets.OthersBuffered || target == PhotonTargets.AllViaServer
-            || (target == PhotonTargets.MasterClient && !PhotonNetwork.isMasterClient))
-            foreach (PhotonPlayer p in PhotonNetwork.otherPlayers) { p.received.Add(methodName); p.onRpc?.Invoke(methodName, parameters); }
+        if (target == PhotonTargets.All) PhotonView.Invoke(this, methodName, parameters);
+        foreach (PhotonPlayer p in PhotonNetwork.otherPlayers) { p.received.Add(methodName); p.onRpc?.Invoke(methodName, parameters); }
     }
 
     internal static bool Invoke(PhotonView view, string methodName, object[] args)
@@ -81,10 +76,10 @@ public static class PhotonNetwork
     static readonly PhotonPlayer local = new PhotonPlayer { NickName = "local", IsLocal = true };
     public static ConnectionState connectionState { get; private set; }
     public static bool autoJoinLobby = true;
-    public static bool insideLobby { get; private set; }
+    static bool insideLobby;
     public static Room room { get; private set; }
     public static bool isMasterClient { get; private set; }
-    public static PhotonPlayer[] otherPlayers { get { return room == null ? new PhotonPlayer[0] : room.players.Where(p => !p.IsLocal).ToArray(); } }
+    internal static PhotonPlayer[] otherPlayers { get { return room == null ? new PhotonPlayer[0] : room.players.Where(p => !p.IsLocal).ToArray(); } }
 
     public static void Reset() { rooms.Clear(); connectionState = ConnectionState.Disconnected; insideLobby = false; room = null; isMasterClient = false; autoJoinLobby = true; }
 
@@ -125,7 +120,7 @@ public static class PhotonNetwork
     public static bool CreateRoom(string roomName, RoomOptions options, TypedLobby lobby)
     {
         if (connectionState != ConnectionState.Connected) return false;
-        room = new Room { Name = roomName, IsOpen = options == null || options.IsOpen, MaxPlayers = options?.MaxPlayers ?? 0 };
+        room = new Room { Name = roomName, IsOpen = options == null || options.IsOpen };
         room.players.Add(local);
         rooms.Add(room);
         isMasterClient = true;
@@ -190,7 +185,7 @@ public static class PhotonNetwork
     public static PhotonPlayer AddRemoteRoom(string roomName, string nickName, Action<string, object[]> onRpc = null)
     {
         PhotonPlayer p = new PhotonPlayer { NickName = nickName, onRpc = onRpc };
-        RoomInfo info = new RoomInfo { Name = roomName, MaxPlayers = 2 };
+        RoomInfo info = new RoomInfo { Name = roomName };
         info.players.Add(p);
         rooms.Add(info);
         return p;

@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace Assets.SimpleAndroidNotifications
 {
-    public enum NotificationIcon { Bell, Clock, Event, Heart, Message, Star }
+    public enum NotificationIcon { Heart }
 
     public static class NotificationManager
     {

@@ -7,18 +7,17 @@ namespace Spine
 {
     public class Animation
     {
-        public string name;
         public float duration = 1f;
     }
 
     public class SkeletonData
     {
-        public Animation FindAnimation(string animationName) { return new Animation { name = animationName }; }
+        public Animation FindAnimation(string animationName) { return new Animation(); }
     }
 
     public class AnimationStateData { public SkeletonData skeletonData = new SkeletonData(); }
 
-    public class TrackEntry { public string animationName; public bool loop; }
+    public class TrackEntry { public string animationName; }
 
     public class AnimationState
     {
@@ -27,7 +26,7 @@ namespace Spine
         public AnimationStateData Data { get; } = new AnimationStateData();
         public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
         {
-            return tracks[trackIndex] = new TrackEntry { animationName = animationName, loop = loop };
+            return tracks[trackIndex] = new TrackEntry { animationName = animationName };
         }
         public TrackEntry AddAnimation(int trackIndex, string animationName, bool loop, float delay) { return SetAnimation(trackIndex, animationName, loop); }
         public void ClearTracks() { tracks.Clear(); }

@@ -77,11 +77,10 @@ namespace UnityEngine
     public class WebCamTexture : Texture
     {
         public static WebCamDevice[] devices { get { return new[] { new WebCamDevice { name = "Camera 0" } }; } }
-        public string deviceName { get; private set; }
         public bool isPlaying { get; private set; }
         internal WebCamTexture() { }
-        public WebCamTexture(string deviceName, int width, int height, int fps) { this.deviceName = deviceName; this.width = width; this.height = height; }
-        public void Play() { isPlaying = true; Console.WriteLine("Camera playing: " + deviceName); }
+        public WebCamTexture(string deviceName, int width, int height, int fps) { this.width = width; this.height = height; }
+        public void Play() { isPlaying = true; Console.WriteLine("Camera playing"); }
         public void Stop() { isPlaying = false; }
     }
 

@@ -345,10 +345,10 @@ namespace UnityEngine
 
         // ---- blank placeholders ----
 
-        /// <summary>What the engine's serializer keeps: public or [SerializeField] instance fields.</summary>
+        /// <summary>What the engine's serializer keeps: public instance fields.</summary>
         internal static bool Serialized(FieldInfo f)
         {
-            return !f.IsStatic && !f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !f.IsDefined(typeof(NonSerializedAttribute), true);
+            return !f.IsStatic && !f.IsInitOnly && f.IsPublic && !f.IsDefined(typeof(NonSerializedAttribute), true);
         }
 
         /// <summary>Gives null serialized fields of engine types a blank object, as a saved scene would.</summary>

@@ -83,15 +83,10 @@ namespace UnityEngine
             return null;
         }
 
-        public void SendMessage(string methodName, object value = null)
-        {
-            foreach (Component c in components.ToArray()) if (c is MonoBehaviour mb) Engine.Call(mb, methodName, value);
-        }
-
         public void BroadcastMessage(string methodName, object value = null)
         {
             if (!activeInHierarchy) return;
-            SendMessage(methodName, value);
+            foreach (Component c in components.ToArray()) if (c is MonoBehaviour mb) Engine.Call(mb, methodName, value);
             foreach (Transform child in transform.children.ToArray()) child.gameObject.BroadcastMessage(methodName, value);
         }
     }
@@ -103,9 +98,6 @@ namespace UnityEngine
         public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
         internal virtual void OnAttached() { }
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
-        public void SendMessage(string methodName, object value = null) { gameObject.SendMessage(methodName, value); }
-        public void BroadcastMessage(string methodName, object value = null) { gameObject.BroadcastMessage(methodName, value); }
     }
 
     public class Behaviour : Component
@@ -121,7 +113,7 @@ namespace UnityEngine
                 if (this is MonoBehaviour mb && gameObject != null && gameObject.activeInHierarchy && !gameObject.isAsset) Engine.EnabledChanged(mb);
             }
         }
-        public bool isActiveAndEnabled { get { return _enabled && gameObject.activeInHierarchy; } }
+        internal bool isActiveAndEnabled { get { return _enabled && gameObject.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour
@@ -134,7 +126,6 @@ namespace UnityEngine
             return Engine.StartCoroutine(this, (IEnumerator)Engine.Call(this, methodName, value), methodName);
         }
         public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, c => c.routine == routine); }
-        public void StopCoroutine(Coroutine routine) { Engine.StopCoroutines(this, c => c == routine); }
         public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, c => c.methodName == methodName); }
         public void StopAllCoroutines() { Engine.StopCoroutines(this, c => true); }
 
@@ -143,7 +134,6 @@ namespace UnityEngine
         {
             Engine.invokes.Add(new Engine.Invocation { owner = this, method = methodName, time = Time.time + time, repeat = repeatRate });
         }
-        public void CancelInvoke() { Engine.invokes.RemoveAll(i => i.owner == (object)this); }
         public void CancelInvoke(string methodName) { Engine.invokes.RemoveAll(i => i.owner == (object)this && i.method == methodName); }
 
         public static void print(object message) { Debug.Log(message); }
@@ -158,7 +148,7 @@ namespace UnityEngine
         public Vector3 localScale = Vector3.one;
 
         public Transform parent { get { return _parent; } set { SetParent(value); } }
-        public Transform root { get { return _parent == null ? this : _parent.root; } }
+        internal Transform root { get { return _parent == null ? this : _parent.root; } }
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
@@ -200,7 +190,6 @@ namespace UnityEngine
     public class RectTransform : Transform
     {
         public Vector2 anchoredPosition;
-        public Vector2 sizeDelta = new Vector2(100, 100);
-        public Rect rect { get { return new Rect(-sizeDelta.x / 2, -sizeDelta.y / 2, sizeDelta.x, sizeDelta.y); } }
+        public Rect rect { get { return new Rect(-50, -50, 100, 100); } }
     }
 }

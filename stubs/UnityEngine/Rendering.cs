@@ -50,11 +50,10 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
         internal override void OnAttached() { if (gameObject.GetComponent<ParticleSystemRenderer>() == null) gameObject.Attach(new ParticleSystemRenderer()); }
         public void Emit(int count) { }
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
+        public void Play() { }
+        public void Stop() { }
     }
 
     public class Animator : Behaviour
@@ -68,9 +67,8 @@ namespace UnityEngine
         public AudioClip clip;
         public bool mute, loop;
         public float pitch = 1, volume = 1;
-        public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = clip != null; if (clip != null) Console.WriteLine("Audio: " + clip.name); }
-        public void Stop() { isPlaying = false; }
+        public void Play() { if (clip != null) Console.WriteLine("Audio: " + clip.name); }
+        public void Stop() { }
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { Console.WriteLine("Audio: " + clip.name); }
     }
 }

@@ -5,7 +5,6 @@ namespace UnityEngine.UI
     public class Graphic : MonoBehaviour
     {
         public Color color = Color.white;
-        public RectTransform rectTransform { get { return (RectTransform)transform; } }
     }
 
     public class Text : Graphic { public string text = ""; }
@@ -20,21 +19,18 @@ namespace UnityEngine.UI
     public class Button : Selectable { }
     public class InputField : Selectable { public string text = ""; }
     public class Shadow : MonoBehaviour { public Color effectColor; }
-    /// <summary>Lays its children out in one row of cells.</summary>
+    /// <summary>Lays its children out in one row of 300 px cells.</summary>
     public class GridLayoutGroup : MonoBehaviour
     {
-        public Vector2 cellSize = new Vector2(300, 300);
-        public Vector2 spacing;
         void LateUpdate()
         {
-            for (int i = 0; i < transform.childCount; i++) transform.GetChild(i).localPosition = new Vector3(i * (cellSize.x + spacing.x), 0, 0);
+            for (int i = 0; i < transform.childCount; i++) transform.GetChild(i).localPosition = new Vector3(i * 300, 0, 0);
         }
     }
 
     public class ScrollRect : MonoBehaviour
     {
         public RectTransform content;
-        public bool horizontal = true;
         public Vector2 normalizedPosition;
         public float horizontalNormalizedPosition { get { return normalizedPosition.x; } set { normalizedPosition.x = value; } }
     }

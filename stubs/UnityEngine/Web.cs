@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's WWW, WWWForm (real HTTP through HttpClient) and JsonUtility
-// (public and [SerializeField] fields through Newtonsoft.Json, engine object fields left out).
+// (public fields through Newtonsoft.Json, engine object fields left out).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,7 +19,7 @@ namespace UnityEngine
         public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
     }
 
-    public class WWW : IDisposable
+    public class WWW
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
         internal static readonly List<Task> pending = new List<Task>();
@@ -62,7 +62,6 @@ namespace UnityEngine
         public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
         public Texture2D texture { get { return Texture2D.Decode(bytes); } }
         public static string EscapeURL(string s) { return WebUtility.UrlEncode(s); }
-        public void Dispose() { }
     }
 
     public static class JsonUtility
@@ -91,7 +90,6 @@ namespace UnityEngine
         };
 
         public static string ToJson(object obj) { return JsonConvert.SerializeObject(obj, settings); }
-        public static T FromJson<T>(string json) { return JsonConvert.DeserializeObject<T>(json, settings); }
         public static void FromJsonOverwrite(string json, object objectToOverwrite)
         {
             if (string.IsNullOrEmpty(json)) return;
