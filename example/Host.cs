@@ -15,6 +15,7 @@ public class Host : IDisposable
 {
     public GameServer.GameServer server;
     public bool quit;
+    PhotonPlayer remote;
 
     public Host(params string[] args)
     {
@@ -27,6 +28,7 @@ public class Host : IDisposable
         Engine.Reset();
         UnityEngine.Random.InitState(int.Parse(options.GetValueOrDefault("seed", "1")));
         Facebook.Unity.FB.testProfileName = options.GetValueOrDefault("facebook");
+        Application.internetReachability = options.ContainsKey("offline") ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
 
         if (options.ContainsKey("offline"))
         {
@@ -72,6 +74,8 @@ public class Host : IDisposable
                 Engine.Frame();
                 Input.Clear();
                 break;
+            case "type": Type(arg); break;
+            case "player": Player(arg.Split(' ')); break;
             case "click": Click(); break;
             case "swipe": Swipe(arg == "left"); break;
             case "screen":
@@ -112,6 +116,51 @@ public class Host : IDisposable
             .Where(c => c != null && (!(c is Behaviour b) || b.enabled)).ToList();
     }
 
+    /// <summary>Types the text into the active input field of that name.</summary>
+    public void Type(string what)
+    {
+        string[] parts = what.Split(' ', 2);
+        UnityEngine.UI.InputField field = Active(typeof(UnityEngine.UI.InputField)).Cast<UnityEngine.UI.InputField>().FirstOrDefault(f => f.name == parts[0]);
+        if (field == null) Console.WriteLine("No active input field " + parts[0]);
+        else field.text = parts.Length > 1 ? parts[1] : "";
+        Engine.Frame();
+    }
+
+    /// <summary>
+    /// Plays the other player's part through the multiplayer stand-in: it joins the user's room or
+    /// opens a room of an arena, sends its state and its finish, leaves, or drops the user's connection.
+    /// </summary>
+    public void Player(string[] words)
+    {
+        switch (words[0])
+        {
+            case "join":
+                if (PhotonNetwork.room == null) Console.WriteLine("No room to join");
+                else remote = PhotonNetwork.AddRemotePlayer(words[1], Answers(words[1], words[2]));
+                break;
+            case "room": remote = PhotonNetwork.AddRemoteRoom("SMARoom_Arena" + words[1] + "_" + words[2], words[2], Answers(words[2], words[3])); break;
+            case "state": remote.SendRpc("ReceiveEnemyCurrentState", words[1], words[2]); break;
+            case "finish": remote.SendRpc("ReceiveEnemyFinished", words[1], words[2]); break;
+            case "leave": PhotonNetwork.RemoveRemotePlayer(remote); break;
+            case "drop": PhotonNetwork.DropConnection(); break;
+        }
+        Engine.Frame();
+    }
+
+    /// <summary>What the other player's game answers, as the same scripts would on its side.</summary>
+    Action<string, object[]> Answers(string name, string trophies)
+    {
+        object[] data = { name, "1", trophies, "clown", "" };
+        return (method, args) =>
+        {
+            // The room's maker starts the match once the other one is in.
+            if (method == "OnPhotonPlayerConnected") { remote.SendRpc("ReceiveEnemyData", data); remote.SendRpc("RPC_PreStartGame", "PRESTART"); }
+            if (method == "RPC_PreStartGame") remote.SendRpc("ReceiveEnemyData", data);
+            if (method == "ReceiveEnemyData" && !PhotonNetwork.isMasterClient) remote.SendRpc("RPC_StartGame", "PRESTART");
+            if (method == "ReceiveEnemyIsReady") remote.SendRpc("ReceiveEnemyIsReady", "Ready");
+        };
+    }
+
     public void Click()
     {
         Input.mousePosition = new Vector3(UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2, 0);
@@ -142,7 +191,7 @@ public class Host : IDisposable
         Engine.Frame();
     }
 
-    /// <summary>The active objects that hold the game's scripts or words, with the words.</summary>
+    /// <summary>The active objects, with their words, sprite names and fill amounts.</summary>
     public string Screen()
     {
         StringBuilder sb = new StringBuilder("== " + Engine.sceneName + " ==\n");
@@ -154,13 +203,12 @@ public class Host : IDisposable
     {
         if (!go.activeSelf) return;
         UnityEngine.UI.Text text = go.GetComponent<UnityEngine.UI.Text>();
-        bool scripted = go.GetComponents<MonoBehaviour>().Any(c => c.GetType().Assembly != typeof(Engine).Assembly);
-        if (scripted || (text != null && text.text != ""))
-        {
-            sb.Append(new string(' ', depth * 2)).Append(go.name);
-            if (text != null && text.text != "") sb.Append(": ").Append(text.text.Replace("\n", " / "));
-            sb.Append('\n');
-        }
+        UnityEngine.UI.Image image = go.GetComponent<UnityEngine.UI.Image>();
+        sb.Append(new string(' ', depth * 2)).Append(go.name);
+        if (text != null && text.text != "") sb.Append(": ").Append(text.text.Replace("\n", " / "));
+        if (image != null && image.sprite != null && image.sprite.name != "") sb.Append(" [").Append(image.sprite.name).Append(']');
+        if (image != null && image.fillAmount < 1) sb.Append(" fill ").Append(image.fillAmount.ToString("0.00", CultureInfo.InvariantCulture));
+        sb.Append('\n');
         foreach (Transform child in go.transform) Print(child.gameObject, depth + 1, sb);
     }
 

@@ -111,8 +111,8 @@ public static class Scenes
         GameObject settings = ui.panel_Settings = Obj("panel_Settings", canvas, false);
         PanelSettings panelSettings = settings.AddComponent<PanelSettings>();
         panelSettings._audioManager = Add<AudioManager>("AudioManager", canvas);
-        ui.panel_Seetings_Feedback = Form("panel_Seetings_Feedback", canvas, "feedback", "name", "message");
-        ui.panel_Seetings_Nominate = Form("panel_Seetings_Nominate", canvas, "nominate", "character", "reason");
+        ui.panel_Seetings_Feedback = Form("panel_Seetings_Feedback", canvas, settings, "feedback", "name", "message");
+        ui.panel_Seetings_Nominate = Form("panel_Seetings_Nominate", canvas, settings, "nominate", "character", "reason");
 
         // Achievements
         GameObject achievementsPanel = ui.panel_Achievments = Obj("panel_Achievments", canvas, false);
@@ -138,7 +138,10 @@ public static class Scenes
         GameObject leadboards = ui.panel_Leadboards = Obj("panel_Leadboards", canvas, false);
         PanelLeadboard panelLeadboard = leadboards.AddComponent<PanelLeadboard>();
         panelLeadboard.socialManager = social;
-        panelLeadboard.gridLayout = Obj("gridLayout", leadboards).transform;
+        panelLeadboard.panel_Leadboard = Obj("panel_Leadboard", leadboards);
+        panelLeadboard.gridLayout = Obj("gridLayout", panelLeadboard.panel_Leadboard).transform;
+        panelLeadboard.panelMyRank = Obj("panelMyRank", panelLeadboard.panel_Leadboard);
+        panelLeadboard.text_myRank = Add<Text>("text_myRank", panelLeadboard.panelMyRank);
         panelLeadboard.prefabUIEntryTop10 = LeadboardEntry("UIEntryTop10");
         panelLeadboard.prefabUIEntry = LeadboardEntry("UIEntry");
         panelLeadboard.leadboardsSmallIcons = Sprites("leadboardIcon", 6);
@@ -192,6 +195,8 @@ public static class Scenes
         Add<PanelPreGameSelectWeapon>("PanelPreGameSelectWeapon", onlinePreGame.gameObject);
         Add<PhotonServerController>("PhotonServerController").gameObject.AddComponent<PhotonView>();
 
+        ui.panel_OnlineError = Obj("panel_OnlineError", canvas, false);
+
         MenuController menu = Add<MenuController>("MenuController");
         menu.menuUIController = ui;
         menu.socialManager = social;
@@ -205,14 +210,16 @@ public static class Scenes
         menu.panelFreeGemsInviteFBFriends = Obj("panelFreeGemsInviteFBFriends", canvas, false);
     }
 
-    static GameObject Form(string name, GameObject parent, string email, params string[] fields)
+    /// <summary>A form panel; its result panels show over the settings panel that a sent form returns to.</summary>
+    static GameObject Form(string name, GameObject parent, GameObject settings, string email, params string[] fields)
     {
         GameObject panel = Obj(name, parent, false);
         PanelEmailForm form = panel.AddComponent<PanelEmailForm>();
         form.email = email;
         form.mail_subject = Add<InputField>("subject", panel);
         form.inputFields = fields.Select(f => Add<InputField>(f, panel)).ToArray();
-        form.panel_SendFormFeedbackResults = new[] { Obj("sent", panel, false), Obj("error", panel, false) };
+        form.panel_SendFormFeedback = Obj(name + "_SendFormFeedback", settings, false);
+        form.panel_SendFormFeedbackResults = new[] { Obj("sent", form.panel_SendFormFeedback, false), Obj("error", form.panel_SendFormFeedback, false) };
         return panel;
     }
 
@@ -277,6 +284,19 @@ public static class Scenes
         PanelShop shop = slap.panelShop = ui.panel_Shop = Add<PanelShop>("panel_Shop", canvas, false);
         shop.tutorialShop = Tutorial("ShopTutorial", shop.gameObject, 2);
         shop.level_slots = Many<Image>("level_slot", shop.gameObject, 5);
+        // Each detail label sits on the button or panel it belongs to
+        shop.bUpgrade = Obj("bUpgrade", shop.gameObject);
+        shop.detail_UpgradeTitle = Add<Text>("detail_UpgradeTitle", shop.bUpgrade);
+        shop.detail_UpgradePrice = Add<Text>("detail_UpgradePrice", shop.bUpgrade);
+        shop.detail_nextLevelDamage = Add<Text>("detail_nextLevelDamage", shop.bUpgrade);
+        shop.detail_PanelCurrentDamage = Obj("detail_PanelCurrentDamage", shop.gameObject);
+        shop.detail_currentDamage = Add<Text>("detail_currentDamage", shop.detail_PanelCurrentDamage);
+        shop.bPurchase = Obj("bPurchase", shop.gameObject);
+        shop.detail_PurchasePrice = Add<Text>("detail_PurchasePrice", shop.bPurchase);
+        shop.bLocked = Obj("bLocked", shop.gameObject);
+        shop.bLocked_textLevelValue = Add<Text>("bLocked_textLevelValue", shop.bLocked);
+        shop.bPurchaseBackground = Obj("bPurchaseBackground", shop.gameObject);
+        shop.detailBackgroundPrice = Add<Text>("detailBackgroundPrice", shop.bPurchaseBackground);
         shop.coinHateLoveIcons = Many<Image>("coinIcon", shop.gameObject, 2);
         shop.filterButtons = Many<Image>("filterButton", shop.gameObject, 3);
         shop.storeContents = new[] { Obj("content_WeaponsLove", shop.gameObject), Obj("content_WeaponsHate", shop.gameObject), Obj("content_Backgrounds", shop.gameObject) };
@@ -338,6 +358,7 @@ public static class Scenes
         online.photonGameManager.onlineGameController = online;
         online.player2avatarImage = WithImage(Add<SocialImageAutoLoader>("player2avatarImage", ui.panelOnlineMode));
         online.panelEndScreen = Obj("panelEndScreen", canvas, false);
+        online.panelImDisconnected = Obj("panelImDisconnected", canvas, false);
         online.panelOnlinePreGame = Add<PanelOnlinePreGame>("PanelOnlineResult", online.panelEndScreen);
         online.panelOnlinePreGame.isEndScreenPanel = true;
         PanelOnlineEndScreen endScreen = online.panelOnlineEndScreen = Add<PanelOnlineEndScreen>("PanelOnlineEndScreen", online.panelEndScreen);

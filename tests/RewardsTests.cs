@@ -148,7 +148,8 @@ public class RewardsTests
             news.gameObject.SetActive(false);
             Front(host);
             Assert.False(news.gameObject.activeSelf);
-            host.server.newsId = 2;
+            host.server.newsFile = System.IO.Path.GetTempFileName();
+            System.IO.File.WriteAllText(host.server.newsFile, "{\"id\": 2, \"text\": \"Newer\"}");
             Front(host);
             Assert.True(news.gameObject.activeSelf);
         }

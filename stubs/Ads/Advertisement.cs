@@ -1,4 +1,4 @@
-// Stand-in for the Unity Ads SDK (UnityEngine.Advertisements): ready once initialized; showing a
+// Stand-in for the Unity Ads SDK (UnityEngine.Advertisements): ready once initialized with a network; showing a
 // video plays it to its end on the next frame and reports ShowResult.Finished.
 using System;
 
@@ -11,7 +11,7 @@ namespace UnityEngine.Advertisements
     public static class Advertisement
     {
         public static bool isInitialized { get; private set; }
-        public static void Initialize(string gameId, bool testMode) { isInitialized = true; }
+        public static void Initialize(string gameId, bool testMode) { isInitialized = Application.internetReachability != NetworkReachability.NotReachable; }
         public static void Reset() { isInitialized = false; }
         public static bool IsReady() { return isInitialized; }
         public static bool IsReady(string placementId) { return isInitialized; }

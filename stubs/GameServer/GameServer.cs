@@ -1,6 +1,6 @@
 // Stand-in for the game's web server (the PHP scripts under AppConfig.url_php and the character
-// bundles under AppConfig.url_bundles): HTTP on 127.0.0.1, state in memory, characters and phrases
-// from the data files beside it.
+// bundles under AppConfig.url_bundles): HTTP on 127.0.0.1, state in memory, characters, phrases and
+// news from the data files beside it.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -34,8 +34,8 @@ namespace GameServer
 
         public string Url { get; private set; }
         public string BundlesUrl { get { return Url + "characters/"; } }
-        /// <summary>The news the server announces (get_last_new).</summary>
-        public int newsId = 1;
+        /// <summary>The news the server announces (get_last_new), read at each request, so a newer one can be posted.</summary>
+        public string newsFile;
         /// <summary>While set, every request fails with 503, as a server that is down.</summary>
         public bool down;
 
@@ -45,6 +45,7 @@ namespace GameServer
             characters = JArray.Parse(File.ReadAllText(Path.Combine(dir, "characters.json")));
             foreach (JObject c in characters) { c["hate"] = 0; c["love"] = 0; }
             phrases = File.ReadAllText(Path.Combine(dir, "phrases.json")).Trim();
+            newsFile = Path.Combine(dir, "news.json");
 
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
@@ -91,7 +92,7 @@ namespace GameServer
                 })), "application/octet-stream");
                 return;
             }
-            if (path.StartsWith("news_images/")) { Reply(ctx, 200, Png(512, 768, newsId), "image/png"); return; }
+            if (path.StartsWith("news_images/")) { Reply(ctx, 200, Png(512, 768, int.Parse(Path.GetFileNameWithoutExtension(path))), "image/png"); return; }
 
             string reply;
             lock (sync) reply = Answer(path, q);
@@ -124,7 +125,10 @@ namespace GameServer
                 case "get_characters": return "OK" + characters.ToString(Formatting.None);
                 case "get_random_phrases": return "OK" + phrases;
                 case "get_total_number_users": return "OK" + devices.Count;
-                case "get_last_new": return "OK" + JsonConvert.SerializeObject(new { id = newsId, text = "News number " + newsId, image_url = Url + "news_images/" + newsId + ".png" });
+                case "get_last_new":
+                    JObject news = JObject.Parse(File.ReadAllText(newsFile));
+                    news["image_url"] = Url + "news_images/" + (int)news["id"] + ".png";
+                    return "OK" + news.ToString(Formatting.None);
                 case "add_slaps":
                     JObject ch = Character(q["character_id"]);
                     if (ch == null) return "KO";

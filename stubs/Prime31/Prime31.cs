@@ -1,5 +1,5 @@
 // Stand-in for Prime31's plugin bases (MonoBehaviourGUI, AbstractManager), its toJson() extension
-// and its Chartboost plugin: a location is ready once cached; showing a cached rewarded video plays
+// and its Chartboost plugin: a location is ready once cached (nothing caches without a network); showing a cached rewarded video plays
 // it to its end on the next frame and raises the completion events; an uncached location shows nothing.
 using System;
 using System.Collections.Generic;
@@ -23,7 +23,7 @@ namespace Prime31
 
         public static void init(string androidAppId, string androidAppSignature, string iosAppId, string iosAppSignature, bool shouldRequestInterstitialsInFirstSession)
         {
-            initialized = true;
+            initialized = Application.internetReachability != NetworkReachability.NotReachable;
         }
 
         public static void Reset() { initialized = false; interstitials.Clear(); videos.Clear(); }

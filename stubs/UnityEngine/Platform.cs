@@ -49,6 +49,8 @@ namespace UnityEngine
     {
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static string persistentDataPath = "data";
+        /// <summary>Set by the host: not reachable when it runs offline.</summary>
+        public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static void OpenURL(string url) { Console.WriteLine("OpenURL: " + url); }
     }
 

@@ -143,4 +143,5 @@ namespace UnityEngine
     public enum RuntimePlatform { OSXEditor, Android }
     public enum TextureFormat { RGB24, ARGB32, DXT5 }
     public enum FilterMode { Bilinear, Trilinear }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 }
