@@ -28,12 +28,12 @@ public class Host : IDisposable
         Engine.Reset();
         UnityEngine.Random.InitState(int.Parse(options.GetValueOrDefault("seed", "1")));
         Facebook.Unity.FB.testProfileName = options.GetValueOrDefault("facebook");
-        Application.internetReachability = options.ContainsKey("offline") ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
 
         if (options.ContainsKey("offline"))
         {
             // Nothing listens on port 1 here: every request fails at once, as without a network.
             AppConfig.url_php = AppConfig.url_bundles = "http://127.0.0.1:1/";
+            Application.internetReachability = NetworkReachability.NotReachable;
         }
         else if (options.ContainsKey("server"))
         {

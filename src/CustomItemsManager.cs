@@ -128,8 +128,6 @@ public class CustomItemsManager : MonoBehaviour
         if(lockedItems.Count > 0)
         {
             itemReturned = lockedItems[Random.Range(0, lockedItems.Count)];
-            if(itemReturned == null || itemReturned == itemDuplicated)
-                itemReturned = GetRandomLockedItem(null);
         }
 
         return itemReturned;

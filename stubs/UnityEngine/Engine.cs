@@ -37,6 +37,7 @@ namespace UnityEngine
             Prime31.Chartboost.Reset(); Advertisements.Advertisement.Reset(); Facebook.Unity.FB.Reset(); PhotonNetwork.Reset();
             Assets.SimpleAndroidNotifications.NotificationManager.scheduled.Clear();
             Screen.width = 1080; Screen.height = 1920;
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             Screen.orientation = ScreenOrientation.Portrait;
         }
 

@@ -49,7 +49,7 @@ namespace UnityEngine
     {
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static string persistentDataPath = "data";
-        /// <summary>Set by the host: not reachable when it runs offline.</summary>
+        /// <summary>Reachable after Engine.Reset; the host sets it not reachable when it runs offline.</summary>
         public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static void OpenURL(string url) { Console.WriteLine("OpenURL: " + url); }
     }
