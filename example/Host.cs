@@ -205,7 +205,7 @@ public class Host : IDisposable
         UnityEngine.UI.Text text = go.GetComponent<UnityEngine.UI.Text>();
         UnityEngine.UI.Image image = go.GetComponent<UnityEngine.UI.Image>();
         sb.Append(new string(' ', depth * 2)).Append(go.name);
-        if (text != null && text.text != "") sb.Append(": ").Append(text.text.Replace("\n", " / "));
+        if (text != null && !string.IsNullOrEmpty(text.text)) sb.Append(": ").Append(text.text.Replace("\n", " / "));
         if (image != null && image.sprite != null && image.sprite.name != "") sb.Append(" [").Append(image.sprite.name).Append(']');
         if (image != null && image.fillAmount < 1) sb.Append(" fill ").Append(image.fillAmount.ToString("0.00", CultureInfo.InvariantCulture));
         sb.Append('\n');

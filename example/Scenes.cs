@@ -111,8 +111,8 @@ public static class Scenes
         GameObject settings = ui.panel_Settings = Obj("panel_Settings", canvas, false);
         PanelSettings panelSettings = settings.AddComponent<PanelSettings>();
         panelSettings._audioManager = Add<AudioManager>("AudioManager", canvas);
-        ui.panel_Seetings_Feedback = Form("panel_Seetings_Feedback", canvas, settings, "feedback", "name", "message");
-        ui.panel_Seetings_Nominate = Form("panel_Seetings_Nominate", canvas, settings, "nominate", "character", "reason");
+        ui.panel_Seetings_Feedback = Form("panel_Seetings_Feedback", canvas, "feedback", "name", "message");
+        ui.panel_Seetings_Nominate = Form("panel_Seetings_Nominate", canvas, "nominate", "character", "reason");
 
         // Achievements
         GameObject achievementsPanel = ui.panel_Achievments = Obj("panel_Achievments", canvas, false);
@@ -210,15 +210,15 @@ public static class Scenes
         menu.panelFreeGemsInviteFBFriends = Obj("panelFreeGemsInviteFBFriends", canvas, false);
     }
 
-    /// <summary>A form panel; its result panels show over the settings panel that a sent form returns to.</summary>
-    static GameObject Form(string name, GameObject parent, GameObject settings, string email, params string[] fields)
+    /// <summary>A form panel; its result panels show over whichever panel is open.</summary>
+    static GameObject Form(string name, GameObject parent, string email, params string[] fields)
     {
         GameObject panel = Obj(name, parent, false);
         PanelEmailForm form = panel.AddComponent<PanelEmailForm>();
         form.email = email;
         form.mail_subject = Add<InputField>("subject", panel);
         form.inputFields = fields.Select(f => Add<InputField>(f, panel)).ToArray();
-        form.panel_SendFormFeedback = Obj(name + "_SendFormFeedback", settings, false);
+        form.panel_SendFormFeedback = Obj(name + "_SendFormFeedback", parent, false);
         form.panel_SendFormFeedbackResults = new[] { Obj("sent", form.panel_SendFormFeedback, false), Obj("error", form.panel_SendFormFeedback, false) };
         return panel;
     }
@@ -345,7 +345,10 @@ public static class Scenes
             safe.initialPosition = new Vector2((i - 1) * 300, 0);
             return safe;
         }).ToArray();
-        Add<HideOnVideoAdNotAvailable>("bDoubleVideo", safes.gameObject);
+        safes.panelRewardBad = Obj("panelRewardBad", safes.gameObject, false);
+        safes.panelRewardGood = Obj("panelRewardGood", safes.gameObject, false);
+        foreach (GameObject panel in new[] { safes.panelRewardBad, safes.panelRewardGood }) Add<HideOnVideoAdNotAvailable>("bDoubleVideo", panel);
+        ui.bScreenShot = Obj("bScreenShot", canvas, false);
         ScreenShootController screenshots = slap.screenShootController = Add<ScreenShootController>("ScreenShootController", canvas);
         screenshots.elementsToHide = new[] { ui.panelSingleMode };
         screenshots.elementsToShow = new[] { Obj("screenshotFrame", canvas, false) };

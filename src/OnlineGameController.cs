@@ -53,7 +53,7 @@ public class OnlineGameController : MonoBehaviour
     private float timerValue_MeAnim = 0;
     private float timerValue_EnemyAnim = 0;
     private bool canStartCountingTime;
-    private bool matchStarted;
+    public static bool matchStarted;
 
     public static bool imWinner = false;
     public static bool isDraw = false;
@@ -276,7 +276,7 @@ public class OnlineGameController : MonoBehaviour
 
     /// <summary>
     /// Can be reached from both the countdown and the delayed finish; it runs once a match. A match
-    /// that never started moves no currency or trophies.
+    /// that never started moves no currency or trophies and shows no winner.
     /// </summary>
     public void ShowEndScreen()
     {
@@ -342,7 +342,7 @@ public class OnlineGameController : MonoBehaviour
         }
         else //Oponent is disconnected...
         {
-            imWinner = true;
+            imWinner = matchStarted;
 
             panelEndScreen_Time_Me.text = "--.--";
             panelEndScreen_Seconds_Me.text = "";
@@ -354,7 +354,7 @@ public class OnlineGameController : MonoBehaviour
         //Se empate, devolver as gemas e remover as trophys do duelo anterior...
         if(isDraw && matchStarted)
         {
-            UserManager.AddCurrency(arenaSettings.betValue, UserManager.Currencies.Hard, true);
+            UserManager.AddCurrency(arenaSettings.betValue, UserManager.Currencies.Hard, false);
             PlayerPrefs.SetInt("ArenaTrophies" + arenaSettings.arenaId, UserManager.user.online_LastTrophiesInArena);
             UserManager.GetUserTrophies();
         }
@@ -411,7 +411,7 @@ public class OnlineGameController : MonoBehaviour
             AudioManager.PlaySound("Effects/youWin");
             AudioManager.PlaySound("Effects/onlineEndWin");
         }
-        else
+        else if (matchStarted)
         {
             effectGemsEnemy.SetActive(true);
             if (!isDraw)

@@ -28,7 +28,7 @@ public class PanelOnlineEndScreen : MonoBehaviour
             playerTrophy_Me.SetActive(true);
             playerWinnerText_Me.SetActive(true);
         }
-        else if(!OnlineGameController.imWinner && !OnlineGameController.isDraw)
+        else if(!OnlineGameController.imWinner && !OnlineGameController.isDraw && OnlineGameController.matchStarted)
         {
             playerTrophy_Enemy.SetActive(true);
             playerWinnerText_Enemy.SetActive(true);

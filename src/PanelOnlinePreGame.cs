@@ -103,8 +103,8 @@ public class PanelOnlinePreGame : MonoBehaviour {
 		{
 			UIPrefab.intPlayerBet = 0;
 			// The end screen starts from the trophies before the match and eases toward the
-			// current count in Update.
-			UIPrefab.intPlayerTrophies = user.online_LastTrophies;
+			// current count in Update; a match that never started shows the count as it is.
+			UIPrefab.intPlayerTrophies = OnlineGameController.matchStarted ? user.online_LastTrophies : user.online_trophies;
 			UIPrefab.player_Trophies.text = UIPrefab.intPlayerTrophies.ToString();
 		}
 		else
@@ -184,7 +184,7 @@ public class PanelOnlinePreGame : MonoBehaviour {
 				}
 			}
 
-			else if(!OnlineGameController.imWinner && !OnlineGameController.isDraw)
+			else if(!OnlineGameController.imWinner && !OnlineGameController.isDraw && OnlineGameController.matchStarted)
 			{
 				if(player2.intPlayerBet < OnlineGameController.arenaSettings.prize)
 				{

@@ -74,7 +74,6 @@ public class GameTests
             host.Wait(3.8f);
             KnockOutSafeController safes = UI_Manager._main.knockOutSafeController;
             Assert.True(safes.gameObject.activeSelf);
-            Assert.True(Engine.Objects.First(o => o.name == "bDoubleVideo").activeSelf);
 
             int hate = UserManager.user.currency_hate, love = UserManager.user.currency_love;
             host.Execute("tap KnockOutSafeButton.SelectSafe 1");
@@ -83,6 +82,8 @@ public class GameTests
             host.Execute("tap KnockOutSafeButton.SelectSafe");
             Assert.Equal("OOOOPS!", safes.textTitle.text);
             Assert.True(UserManager.user.currency_love < love);
+            host.Frames(1);
+            Assert.Contains(Engine.Objects, o => o.name == "bDoubleVideo" && o.activeInHierarchy);
             host.Execute("tap KnockOutSafeController.RequestForDoubleOrAvoidReward");
             host.Wait(0.2f);
             Assert.Equal("PHEW!", safes.textTitle.text);
@@ -127,7 +128,10 @@ public class GameTests
             Prime31.Chartboost.Reset();
             for (int i = 0; i < 50; i++) host.Execute("key LeftArrow");
             host.Wait(3.8f);
-            Assert.False(Engine.Objects.First(o => o.name == "bDoubleVideo").activeSelf);
+            host.Execute("tap KnockOutSafeButton.SelectSafe");
+            host.Execute("tap KnockOutSafeButton.SelectSafe");
+            host.Frames(1);
+            Assert.DoesNotContain(Engine.Objects, o => o.name == "bDoubleVideo" && o.activeInHierarchy);
         }
     }
 

@@ -162,10 +162,11 @@ public class OnlineTests
             host.Wait(6);
             Assert.Equal(15, UserManager.user.currency_hard);
             Assert.Equal(0, UserManager.GetUserArenaTrophies(1));
-            int enemyTrophies = OnlineGameController.userEnemy.online_trophies;
+            int enemyTrophies = OnlineGameController.userEnemy.online_trophies, gemsEarned = PlayerPrefs.GetInt("TOTAL_GEMS");
             host.Wait(31);
             Assert.True(OnlineGameController.isDraw);
             Assert.Equal(20, UserManager.user.currency_hard);
+            Assert.Equal(gemsEarned, PlayerPrefs.GetInt("TOTAL_GEMS"));
             Assert.Equal(1, UserManager.GetUserArenaTrophies(1));
             Assert.Equal(enemyTrophies, OnlineGameController.userEnemy.online_trophies);
             Assert.True(TestHost.Find<OnlineGameController>().panelOnlineEndScreen.textDraw.activeSelf);
@@ -242,7 +243,7 @@ public class OnlineTests
     }
 
     [Fact]
-    public void TheOpponentLeavingBeforeTheStartMovesNothingAndTheMatchNeverStarts()
+    public void TheOpponentLeavingBeforeTheStartMovesNothingAndShowsNoWinner()
     {
         using (Host host = StartInArenas(20))
         {
@@ -257,6 +258,10 @@ public class OnlineTests
             Assert.False(SlapController.CAN_PLAY);
             Assert.Equal(20, UserManager.user.currency_hard);
             Assert.Equal(0, UserManager.GetUserArenaTrophies(1));
+            OnlineGameController online = TestHost.Find<OnlineGameController>();
+            Assert.False(online.panelOnlineEndScreen.playerWinnerText_Me.activeSelf || online.panelOnlineEndScreen.playerWinnerText_Enemy.activeSelf);
+            Assert.Equal("0 0", online.panelOnlinePreGame.player1.player_Bet.text + " " + online.panelOnlinePreGame.player2.player_Bet.text);
+            Assert.Equal("12", online.panelOnlinePreGame.player2.player_Trophies.text);
         }
     }
 }
