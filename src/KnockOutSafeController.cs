@@ -186,7 +186,7 @@ public class KnockOutSafeController : MonoBehaviour
         }
 
         //Setar visual do item premiado
-        if (rewards[2] == 0)
+        if (_randomChance <= 80)
         {
             imageReward.sprite = spritesRewards[0];
             textReward.text = _randomLoss + "% COINS";

@@ -173,7 +173,7 @@ public class LoadingScreenController : MonoBehaviour {
 		} else {
 			Debug.Log (www.text);
 			if (www.text.Contains ("OK")) {
-				string json = www.text.Replace ("OK", string.Empty);
+				string json = www.text.Remove (www.text.IndexOf ("OK"), 2);
 				Characters.DecodeCharacters (json);
 				// The cache is overwritten only on an "OK" response, so a failed request keeps the
 				// previous copy for offline runs.
@@ -199,7 +199,7 @@ public class LoadingScreenController : MonoBehaviour {
 			Debug.Log ("Random phrases WWW: " + www.text);
 			if (www.text.Contains ("OK")) {
 				//QUE BORRI EL OK DEL PRINCIPIO Y CONVERTIM A JSON (TXT)
-				string json = www.text.Replace ("OK", string.Empty);
+				string json = www.text.Remove (www.text.IndexOf ("OK"), 2);
 				// Same caching rule as for characters: a failed request leaves the old phrases
 				// file in place.
 				LocalStorage.SaveLocalFile ("phrases.sma", json);

@@ -136,8 +136,8 @@ public class MenuController : MonoBehaviour
 		panelFreeGemsInviteFBFriends.SetActive (false);
 		frontPanelDisplayed = false;
 		
-		StopCoroutine (CheckForFrontPanelAvailableCoroutine ());
-		StartCoroutine(CheckForFrontPanelAvailableCoroutine());
+		StopCoroutine ("CheckForFrontPanelAvailableCoroutine");
+		StartCoroutine("CheckForFrontPanelAvailableCoroutine");
 	}
 	
 	public IEnumerator CheckForFrontPanelAvailableCoroutine()
@@ -244,8 +244,8 @@ public class MenuController : MonoBehaviour
 	
 	public void OpenGameOnOnlineMode()
 	{
-		StopCoroutine (OpenGameOnOnlineModeCoroutine ());
-		StartCoroutine (OpenGameOnOnlineModeCoroutine ());
+		StopCoroutine ("OpenGameOnOnlineModeCoroutine");
+		StartCoroutine ("OpenGameOnOnlineModeCoroutine");
 	}
 	
 	IEnumerator OpenGameOnOnlineModeCoroutine()
@@ -264,7 +264,7 @@ public class MenuController : MonoBehaviour
 	
 	public void OpenGame()
 	{
-		if(SlapController.characterIn!= null && AssetsBundleManager.CheckIfExistsOnLocal(characterIn.tag))
+		if(SlapController.characterIn!= null && AssetsBundleManager.CheckIfExistsOnLocal(SlapController.characterIn.tag))
 		{
 			TORVONO.AnalyticsManager.ReportEvent("Character_"+ SlapController.characterIn.tag);
 			Handheld.Vibrate ();

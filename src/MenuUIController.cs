@@ -156,8 +156,8 @@ public class MenuUIController : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Polls every 0.5 s until the thumbnail file for the current characterTag exists and has
-	/// bytes. It keeps rescheduling itself with no limit while the file is absent.
+	/// Polls every 0.5 s until the thumbnail file for the current characterTag exists and
+	/// decodes. It keeps rescheduling itself with no limit while the file is absent or broken.
 	/// </summary>
 	void LoadPreGameDetailThumb(){
 
@@ -174,8 +174,7 @@ public class MenuUIController : MonoBehaviour {
 				// the decoded image's own size and format.
 				characterThumbTexture = new Texture2D(256, 256, TextureFormat.DXT5, false);
 				characterThumbTexture.filterMode = FilterMode.Trilinear;
-				characterThumbTexture.LoadImage(img);
-				if(characterThumbTexture != null) {
+				if(characterThumbTexture.LoadImage(img)) {
 					// The pivot sits at the bottom centre (0.5, 0), so the portrait stands on the
 					// bottom edge of its Image. One sprite is shared by the pre-game thumb and
 					// both game-mode thumbs, so characterInThumbGameMode needs at least two
@@ -347,8 +346,8 @@ public class MenuUIController : MonoBehaviour {
 		yield return bundleRequest;
 
 		// A request that ends with no bundle leaves assetBundle null rather than the request
-		// itself, so that case is not caught here.
-		if (bundleRequest == null) {
+		// itself, so both are checked.
+		if (bundleRequest == null || bundleRequest.assetBundle == null) {
 			Debug.Log ("Loading Bundle from local: Null!");
 			yield break;
 		} else {

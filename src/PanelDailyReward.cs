@@ -38,8 +38,8 @@ public class PanelDailyReward : MonoBehaviour {
 		}
 
 		text_Day.text = "DAY " + rewardDay;
-		// This shows whatever GenerateReward last set, so GenerateReward has to run before this
-		// for the text to be current.
+		// GenerateReward sets the reward of this day, which the text shows.
+		GenerateReward ();
 		text_Reward.text = str_reward;
 
 	}
@@ -47,15 +47,15 @@ public class PanelDailyReward : MonoBehaviour {
 	public bool CheckForDailyReward(){
 		bool result = false;
 
-		// Throws on an empty or unparseable server date. Both dates go through the same culture's
-		// ToString and Parse round trip.
+		// Throws on an empty or unparseable server date. The stored date goes through the
+		// invariant culture's ToString and Parse round trip.
 		System.DateTime serverLastRewardDate = System.DateTime.Parse (AppConfig.last_date_from_server);
 
 		Debug.Log ("Daily reward -> Server date: " + serverLastRewardDate.ToString ());
 
 
 		if (PlayerPrefs.HasKey ("LAST_DAILY_REWARD")) {
-			System.DateTime deviceLastRewardDate = System.DateTime.Parse (PlayerPrefs.GetString ("LAST_DAILY_REWARD"));
+			System.DateTime deviceLastRewardDate = System.DateTime.Parse (PlayerPrefs.GetString ("LAST_DAILY_REWARD"), System.Globalization.CultureInfo.InvariantCulture);
 						
 			Debug.Log ("Daily reward -> Last date: " + deviceLastRewardDate.ToString ());
 
@@ -70,7 +70,7 @@ public class PanelDailyReward : MonoBehaviour {
 			if (ts.TotalMinutes >= timeForNextReward && ts.TotalMinutes < timeForRewardExpires) {
 				//ready for reward
 				Debug.Log ("Daily reward ready!");
-				PlayerPrefs.SetString ("LAST_DAILY_REWARD", serverLastRewardDate.ToString ());
+				PlayerPrefs.SetString ("LAST_DAILY_REWARD", serverLastRewardDate.ToString (System.Globalization.CultureInfo.InvariantCulture));
 				RewardSafeController.rewardType = AdsManager.VIDEO_REWARDS.DAILY_REWARD;
 				Initialize ();
 				RewardSafeController.isGoldSafe = true;
@@ -82,7 +82,7 @@ public class PanelDailyReward : MonoBehaviour {
 				// After a gap longer than 48 h the streak restarts, but a reward is still offered
 				// at day 1.
 				PlayerPrefs.SetInt ("REWARD_DAY", 1);
-				PlayerPrefs.SetString ("LAST_DAILY_REWARD", serverLastRewardDate.ToString ());
+				PlayerPrefs.SetString ("LAST_DAILY_REWARD", serverLastRewardDate.ToString (System.Globalization.CultureInfo.InvariantCulture));
 				RewardSafeController.rewardType = AdsManager.VIDEO_REWARDS.DAILY_REWARD;
 				Initialize ();
 				RewardSafeController.isGoldSafe = true;
@@ -94,7 +94,7 @@ public class PanelDailyReward : MonoBehaviour {
 			//first daily reward
 			Debug.Log ("First daily reward generated!");
 			// The first launch only records the date, so the first reward comes a day later.
-			PlayerPrefs.SetString ("LAST_DAILY_REWARD", serverLastRewardDate.ToString ());
+			PlayerPrefs.SetString ("LAST_DAILY_REWARD", serverLastRewardDate.ToString (System.Globalization.CultureInfo.InvariantCulture));
 		}
 
 		return result;

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
+using System.Globalization;
 
 
 public class PanelHoursReward : MonoBehaviour {
@@ -51,9 +52,9 @@ public class PanelHoursReward : MonoBehaviour {
 		DateTime nextDate = DateTime.Now;
 		nextDate = nextDate.AddMinutes(minutesForNewReward);
 		
-		// Stored with the current culture's DateTime format and parsed back the same way in
-		// CheckTime.
-		PlayerPrefs.SetString("NEXT_HOURS_REWARD", nextDate.ToString());
+		// Stored in the invariant culture's DateTime format and parsed back the same way in
+		// CheckTime, so a change of the device's language or region keeps it readable.
+		PlayerPrefs.SetString("NEXT_HOURS_REWARD", nextDate.ToString(CultureInfo.InvariantCulture));
 		Debug.Log("Hours reward -> Next date: " + nextDate.ToString("HH:mm:ss"));
 
 		NotificationsManager.CreateLocalNotification("Your FREE Gift is waiting for you! Come and pick it up before we feed it to the Zombie!!", minutesForNewReward);
@@ -72,7 +73,7 @@ public class PanelHoursReward : MonoBehaviour {
 	{
 		DateTime currentDate = DateTime.Now;
 
-		DateTime nextDate = DateTime.Parse(PlayerPrefs.GetString("NEXT_HOURS_REWARD"));
+		DateTime nextDate = DateTime.Parse(PlayerPrefs.GetString("NEXT_HOURS_REWARD"), CultureInfo.InvariantCulture);
 
 		TimeSpan span = nextDate - currentDate;
 

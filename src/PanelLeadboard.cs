@@ -36,6 +36,7 @@ public class PanelLeadboard : MonoBehaviour
 	bool isShowingLeadboard;
 
 	int currentLeadboardKey;
+	IEnumerator rankingEntries;
 
 	public RuntimeAnimatorController animatorMyResult;
 
@@ -118,7 +119,8 @@ public class PanelLeadboard : MonoBehaviour
 		text_sectionTitle.text = "LEADERBOARDS TOP 50";
 		text_score.text = string.Empty;
 
-		WWWManager._main.StopCoroutine ("GetRankingEntries");
+		if (rankingEntries != null)
+			WWWManager._main.StopCoroutine (rankingEntries);
 
 		panel_Menu.SetActive (true);
 		panel_Leadboard.SetActive (false);
@@ -153,8 +155,10 @@ public class PanelLeadboard : MonoBehaviour
 
 		Utils.RemoveAllChilds (gridLayout);
 		currentLeadboardKey = rankingId;
-		WWWManager._main.StopCoroutine ("GetRankingEntries");
-		WWWManager._main.StartCoroutine (GetRankingEntries ());
+		if (rankingEntries != null)
+			WWWManager._main.StopCoroutine (rankingEntries);
+		rankingEntries = GetRankingEntries ();
+		WWWManager._main.StartCoroutine (rankingEntries);
 
 		image_userLeadboardIcon.gameObject.SetActive (true);
 		image_userLeadboardIcon.sprite = leadboardsSmallIcons [currentLeadboardKey - 1];
@@ -216,7 +220,7 @@ public class PanelLeadboard : MonoBehaviour
 		imgLoading.SetActive (false);
 
 		if (UserManager.user.facebookUser != null && (UserManager.user.guest_name != null) && searchType == SearchType.World) {
-			WWWManager._main.StartCoroutine (GetMyRanking ());
+			yield return GetMyRanking ();
 		}
 	}
 

@@ -57,9 +57,8 @@ public class PanelNews : MonoBehaviour {
 			//El servidor envía la respuesta con un OK adelante.
 			if(www.text.Contains("OK"))
 			{
-				// Strips every "OK" in the reply, including any inside the JSON text itself,
-				// before parsing.
-				string json = www.text.Replace("OK", string.Empty);
+				// Strips only the leading "OK" marker, so any "OK" inside the JSON text stays.
+				string json = www.text.Remove(www.text.IndexOf("OK"), 2);
 				lastServerNotification = new ServerNotification();
 				JsonUtility.FromJsonOverwrite(json, lastServerNotification);
 

@@ -35,10 +35,10 @@ public class PanelPreGameSelectWeapon : MonoBehaviour {
 
 	private Sprite GetWeaponImage(string weaponName)
 	{
-		// Creates a full weapon instance only to read its sprite; the instance is not destroyed
-		// here.
+		// Creates a full weapon instance only to read its sprite, then destroys it.
 		GameObject go = Instantiate(Resources.Load("Weapons/"+weaponName)) as GameObject;
 		WeaponClass weaponClass = go.GetComponent<WeaponClass>();
+		Destroy(go);
 
 		return weaponClass.imagePointer;
 	}

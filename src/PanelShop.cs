@@ -528,11 +528,16 @@ public class PanelShop : MonoBehaviour
             PlayerPrefsManager.IncrementPlayerPrefsValue("TOTAL_WEAPONS_PURCHASED", 1);
             AchievementsManager.IncrementAchievementValue("TOTAL_WEAPONS_PURCHASED", 1, true);
 
+            string purchasedWeapon = this.weaponInTag;
             this.SelectWeapon(this.weaponInTag);
-            AnalyticsManager.ReportEvent("Weapon_Purchased_" + this.weaponInTag);
 
             SlapController._main.LoadWeapon(this.weaponInTag, this.selectedWeaponFullName);
             OpenShop();
+            // Both calls above reload the category on its default weapon, so the purchased one is
+            // selected again.
+            this.SelectWeapon(purchasedWeapon);
+
+            AnalyticsManager.ReportEvent("Weapon_Purchased_" + this.weaponInTag);
 
             AudioManager.PlaySound("Effects/Coins");
 

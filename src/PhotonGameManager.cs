@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 public class PhotonGameManager : MonoBehaviour 
 {
@@ -41,8 +42,8 @@ public class PhotonGameManager : MonoBehaviour
         }
 
         string[] data = new string[2];
-        data[0] = this.onlineGameController.timerValue_Me.ToString();
-        data[1] = this.onlineGameController.knockOutValue_Me.ToString();
+        data[0] = this.onlineGameController.timerValue_Me.ToString(CultureInfo.InvariantCulture);
+        data[1] = this.onlineGameController.knockOutValue_Me.ToString(CultureInfo.InvariantCulture);
 
         photonView.RPC("ReceiveEnemyCurrentState", PhotonTargets.Others, data);
     }
@@ -57,8 +58,8 @@ public class PhotonGameManager : MonoBehaviour
         Debug.Log("Sending Im Finished!");
 
         string[] data = new string[2];
-        data[0] = this.onlineGameController.timerValue_Me.ToString();
-        data[1] = this.onlineGameController.knockOutValue_Me.ToString();
+        data[0] = this.onlineGameController.timerValue_Me.ToString(CultureInfo.InvariantCulture);
+        data[1] = this.onlineGameController.knockOutValue_Me.ToString(CultureInfo.InvariantCulture);
 
         photonView.RPC("ReceiveEnemyFinished", PhotonTargets.Others, data);
 
@@ -74,16 +75,16 @@ public class PhotonGameManager : MonoBehaviour
     [PunRPC]
     void ReceiveEnemyCurrentState(string[] data)
     {
-        this.onlineGameController.timerValue_Enemy = float.Parse(data[0]);
-        this.onlineGameController.knockOutValue_Enemy = float.Parse(data[1]);
+        this.onlineGameController.timerValue_Enemy = float.Parse(data[0], CultureInfo.InvariantCulture);
+        this.onlineGameController.knockOutValue_Enemy = float.Parse(data[1], CultureInfo.InvariantCulture);
     }
 
     [PunRPC]
     void ReceiveEnemyFinished(string[] data)
     {
         Debug.Log("Received data from enemy was FINISHED...");
-        this.onlineGameController.timerValue_Enemy = float.Parse(data[0]);
-        this.onlineGameController.knockOutValue_Enemy = float.Parse(data[1]);
+        this.onlineGameController.timerValue_Enemy = float.Parse(data[0], CultureInfo.InvariantCulture);
+        this.onlineGameController.knockOutValue_Enemy = float.Parse(data[1], CultureInfo.InvariantCulture);
         this.onlineGameController.isFinished_Enemy = true;
         onlineGameController.FinishGameWithDelay();
     }

@@ -81,6 +81,8 @@ public class ScreenShootController : MonoBehaviour {
         // Capture must wait for end of frame so the hidden UI has actually been removed from the
         // rendered image.
         yield return new WaitForEndOfFrame();
+        // Each capture replaces the last one's texture, which is destroyed first.
+        Destroy(screenshotTexture);
         screenshotTexture = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
         screenshotTexture.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
         screenshotTexture.Apply();
@@ -107,7 +109,9 @@ public class ScreenShootController : MonoBehaviour {
         if (bytes.Length > 0)
         {
             
-            // LoadImage replaces these dimensions with the PNG's own size.
+            // LoadImage replaces these dimensions with the PNG's own size. The capture's texture
+            // is no longer needed once its PNG is written.
+            Destroy(screenshotTexture);
             screenshotTexture = new Texture2D(Screen.width, Screen.height, TextureFormat.ARGB32,false);
             screenshotTexture.filterMode = FilterMode.Trilinear;
             screenshotTexture.LoadImage(bytes);

@@ -101,6 +101,10 @@ public class SlapController : MonoBehaviour
 
     public static int numCache_Loves;
 
+    private IEnumerator slapsSync;
+
+    private IEnumerator globalSlapsRequest;
+
     public static float knockOutHate_value;
 
     public static float knockOutLove_value;
@@ -1445,11 +1449,12 @@ public class SlapController : MonoBehaviour
         // Nothing is sent while both caches are empty, so idle ticks do not reach the server.
         if (numCache_Hates > 0 || numCache_Loves > 0)
         {
-            // StopCoroutine is given a new enumerator here, not the running one, so it matches
-            // nothing and an earlier sync still in flight keeps running. Two overlapping syncs can
-            // both send the same cached counts.
-            WWWManager._main.StopCoroutine(UpdateSlapsCount());
-            WWWManager._main.StartCoroutine(UpdateSlapsCount());
+            // An earlier sync still in flight is stopped, so two syncs never both take the same
+            // cached counts off.
+            if (slapsSync != null)
+                WWWManager._main.StopCoroutine(slapsSync);
+            slapsSync = UpdateSlapsCount();
+            WWWManager._main.StartCoroutine(slapsSync);
         }
     }
 
@@ -1496,10 +1501,11 @@ public class SlapController : MonoBehaviour
     /// </summary>
     public void RequestGlobalSlapsCount()
     {
-        // Same pattern as the slap sync: the new enumerator matches no running coroutine, so an
-        // earlier request is not stopped.
-        WWWManager._main.StopCoroutine(UpdateGlobalSlapsCount());
-        WWWManager._main.StartCoroutine(UpdateGlobalSlapsCount());
+        // Same pattern as the slap sync: an earlier request still in flight is stopped.
+        if (globalSlapsRequest != null)
+            WWWManager._main.StopCoroutine(globalSlapsRequest);
+        globalSlapsRequest = UpdateGlobalSlapsCount();
+        WWWManager._main.StartCoroutine(globalSlapsRequest);
     }
 
     public IEnumerator UpdateGlobalSlapsCount()

@@ -457,7 +457,9 @@ public class UserManager : MonoBehaviour {
 			return;
 		}
 		// Only fields present in the JSON are overwritten. Absent fields keep their current
-		// values.
+		// values. Before the first login there is no Facebook user yet.
+		if (user.facebookUser == null)
+			user.facebookUser = new FacebookUser ();
 		JsonUtility.FromJsonOverwrite (facebookUserJson, user.facebookUser);
 		PlayerPrefs.SetString ("USER_FB_NAME", user.facebookUser.first_name);
 		PlayerPrefs.SetString ("USER_FB_ID", user.facebookUser.id);

@@ -98,7 +98,7 @@ public class Utils
         string formatedString = "0";
         if (num != 0)
         {
-            formatedString = num.ToString("#,#");
+            formatedString = num.ToString("#,0");
         }
         return formatedString;
     }

@@ -18,7 +18,7 @@ public class WebCamBackground : MonoBehaviour {
     public void StartCamera (bool frontCamera) {
         isFrontCamera = frontCamera;
         StopCamera();
-        StartCoroutine (PlayCam ());
+        StartCoroutine ("PlayCam");
     }
 
     /// <summary>
@@ -30,6 +30,8 @@ public class WebCamBackground : MonoBehaviour {
         yield return null;
         yield return new WaitForEndOfFrame ();
 
+        if (WebCamTexture.devices.Length == 0)
+            yield break;
         if (WebCamTexture.devices.Length > 1 && isFrontCamera == true)
             webcamTexture = new WebCamTexture (WebCamTexture.devices[1].name, Screen.width, Screen.height, 30);
         else
@@ -43,9 +45,11 @@ public class WebCamBackground : MonoBehaviour {
     }
 
     /// <summary>
-    /// Safe to call before any camera was started, since the texture is null-checked.
+    /// Safe to call before any camera was started, since the texture is null-checked. A start
+    /// still waiting for its frames is stopped too.
     /// </summary>
     public void StopCamera () {
+        StopCoroutine ("PlayCam");
         plane.gameObject.SetActive (false);
         if (webcamTexture != null)
         {

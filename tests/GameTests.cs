@@ -217,6 +217,10 @@ public class GameTests
             host.Execute("tap ScreenShootController.SharePicture");
             Assert.StartsWith("Like my snapshot of " + SlapController.characterIn.name, shots.sharer.lastShared);
             Assert.Equal(1, PlayerPrefs.GetInt("SHARE_SHOT"));
+            Texture2D first = shots.imageScreenshot.sprite.texture;
+            host.Execute("tap ScreenShootController.StartSnapshotCountDown");
+            host.Wait(3.5f);
+            Assert.False(first, "the last shot's texture is released");
 
             for (int i = 0; i < 50; i++) host.Execute("key LeftArrow");
             host.Execute("tap UI_Manager.ShareKnockOut");

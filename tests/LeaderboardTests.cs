@@ -54,8 +54,12 @@ public class LeaderboardTests
             host.Wait(0.5f);
             Assert.NotNull(panel.gridLayout.GetChild(0).GetComponent<Animator>());
 
+            // Leaving a board while its ranking is still on the way drops the request.
+            host.Execute("tap PanelLeadboard.LoadRanking 1");
             host.Execute("tap PanelLeadboard.GoBack");
             Assert.True(panel.panel_Menu.activeSelf && !panel.panel_Leadboard.activeSelf);
+            host.Wait(0.5f);
+            Assert.Equal(0, panel.gridLayout.childCount);
             host.Execute("tap PanelLeadboard.GoBack");
             Assert.True(MenuUIController._main.panel_Home.activeSelf);
 

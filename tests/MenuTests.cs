@@ -81,6 +81,18 @@ public class MenuTests
             MenuCharacterButton button = PanelHome._main.charactersButtons.First(b => b.characterClass.tag == tag);
             Assert.Equal(64, button.transform.Find("Thumb").GetComponent<UnityEngine.UI.Image>().sprite.texture.width);
 
+            // A thumbnail that does not decode is not shown, and is read again until it does.
+            string thumbFile = LocalStorage.GetLocalPath() + tag + ".png";
+            byte[] png = File.ReadAllBytes(thumbFile);
+            File.WriteAllBytes(thumbFile, new byte[] { 1, 2, 3 });
+            Sprite shown = MenuUIController._main.characterInThumb.sprite;
+            button.OnClick();
+            Assert.Same(shown, MenuUIController._main.characterInThumb.sprite);
+            File.WriteAllBytes(thumbFile, png);
+            host.Wait(0.6f);
+            Assert.Equal(64, MenuUIController._main.characterInThumb.sprite.texture.width);
+            Assert.NotSame(shown, MenuUIController._main.characterInThumb.sprite);
+
             host.Execute("tap MenuController.TapOnCharacterForDownloadOrPlay");
             Assert.Equal("Loading", Engine.sceneName);
             host.Frames(1);

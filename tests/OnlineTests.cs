@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -210,9 +211,14 @@ public class OnlineTests
             host.Wait(1);
             Assert.Equal(meter - 3, SlapController.knockOutHate_value, 1);
             Assert.InRange(OnlineGameController.timerCountDownValue, 20, 29);
+            // The states read the same whatever the decimal separator of either device.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             bob.SendRpc("ReceiveEnemyCurrentState", "2.5", "20");
+            CultureInfo.CurrentCulture = culture;
             OnlineGameController online = TestHost.Find<OnlineGameController>();
             Assert.Equal(20, online.knockOutValue_Enemy);
+            Assert.Equal(2.5f, online.timerValue_Enemy);
 
             PhotonNetwork.RemoveRemotePlayer(bob);
             host.Wait(3.5f);

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using Assets.SimpleAndroidNotifications;
 using UnityEngine;
@@ -109,12 +110,19 @@ public class RewardsTests
             Assert.True(hours.gameObject.activeSelf);
             Assert.False(hours.panel_Collect.activeSelf);
             Assert.StartsWith("02:59", hours.panel_TextRemaining.text);
+            // The stored time still reads after the device's language changes.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            host.Wait(1.1f);
+            CultureInfo.CurrentCulture = culture;
+            Assert.StartsWith("02:59", hours.panel_TextRemaining.text);
+            Assert.Equal(0, Engine.exceptionCount);
 
             host.server.down = true;
             Front(host);
             host.server.down = false;
             int day = PlayerPrefs.GetInt("REWARD_DAY");
-            PlayerPrefs.SetString("NEXT_HOURS_REWARD", DateTime.Now.AddMinutes(-1).ToString());
+            PlayerPrefs.SetString("NEXT_HOURS_REWARD", DateTime.Now.AddMinutes(-1).ToString(CultureInfo.InvariantCulture));
             host.Wait(1.1f);
             Assert.True(hours.panel_Collect.activeSelf);
             host.Execute("tap PanelHoursReward.CollectReward");
@@ -128,7 +136,7 @@ public class RewardsTests
             host.Execute("tap PanelRewardResult.CollectReward");
             Assert.Equal(rewards[0], UserManager.user.currency_love);
             Assert.Equal(rewards[2], UserManager.user.currency_hard);
-            DateTime next = DateTime.Parse(PlayerPrefs.GetString("NEXT_HOURS_REWARD"));
+            DateTime next = DateTime.Parse(PlayerPrefs.GetString("NEXT_HOURS_REWARD"), CultureInfo.InvariantCulture);
             Assert.InRange((next - DateTime.Now).TotalMinutes, 178, 181);
             Assert.False(hours.panel_Collect.activeSelf);
             Assert.Equal(day, PlayerPrefs.GetInt("REWARD_DAY"));

@@ -53,6 +53,7 @@ public class ShopTests
             Assert.Equal(0, PlayerPrefs.GetInt("LEVEL_Hate_Pan", -1));
             Assert.Equal(100, UserManager.user.currency_hate);
             Assert.Equal("Frying Pan", SlapController._main.weaponInName);
+            Assert.Equal("FRYING PAN", shop.detailName.text);
 
             host.Execute("tap WeaponStoreButton.SelectWeapon 0");
             host.Execute("tap PanelShop.SelectElementAndPlay");

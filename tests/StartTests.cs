@@ -37,6 +37,11 @@ public class StartTests
             host.Wait(8);
             Assert.Equal("LogIn", Engine.sceneName);
             Assert.Null(Characters._characters);
+
+            // A Facebook sign-in before any login is stored.
+            UserManager.SetFacebookUser("{\"id\":\"fb_ann\",\"first_name\":\"Ann\"}");
+            Assert.Equal("fb_ann", PlayerPrefs.GetString("USER_FB_ID"));
+            Assert.Equal("Ann", UserManager.user.online_name);
         }
     }
 
