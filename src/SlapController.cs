@@ -1153,6 +1153,8 @@ public class SlapController : MonoBehaviour
 
         yield return new WaitForEndOfFrame();
 
+        // The last knockout's texture is replaced, so it is destroyed first.
+        Destroy(screenshotKnockOutTexture);
         screenshotKnockOutTexture = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
         screenshotKnockOutTexture.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
         screenshotKnockOutTexture.Apply();
