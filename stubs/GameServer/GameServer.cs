@@ -67,7 +67,7 @@ namespace GameServer
                 HttpListenerContext ctx;
                 try { ctx = listener.GetContext(); } catch (Exception) { return; }
                 try { Handle(ctx); }
-                catch (Exception e) { Reply(ctx, 500, Encoding.UTF8.GetBytes(e.Message), "text/plain"); }
+                catch (Exception e) { try { Reply(ctx, 500, Encoding.UTF8.GetBytes(e.Message), "text/plain"); } catch (Exception) { } }
             }
         }
 
