@@ -172,11 +172,11 @@ public class PanelShop : MonoBehaviour
         {
             if (SlapController.weaponType == SlapController.WEAPON_TYPES.HATE)
             {
-                LoadCategory(1);
+                LoadCategory((int)ShopCategories.WeaponsHate);
             }
             else
             {
-                LoadCategory(0);
+                LoadCategory((int)ShopCategories.WeaponsLove);
             }
         }
 

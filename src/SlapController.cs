@@ -1005,11 +1005,11 @@ public class SlapController : MonoBehaviour
 
         if (weaponIn.weaponType == WeaponClass.WEAPON_TYPES.HAND)
         {
-            panelShop.LoadCategory(1);
+            panelShop.LoadCategory((int)PanelShop.ShopCategories.WeaponsHate);
         }
         else
         {
-            panelShop.LoadCategory(0);
+            panelShop.LoadCategory((int)PanelShop.ShopCategories.WeaponsLove);
         }
     }
 
