@@ -258,7 +258,7 @@ public class AchievementsManager : MonoBehaviour
 
     public void GenerateAchievementButton(AchievementClass achievement)
     {
-        GameObject _go = Instantiate(Resources.Load<GameObject>("UI/UI_Achievements/Button_Achievement")) as GameObject;
+        GameObject _go = Instantiate(Resources.Load<GameObject>("UI/UI_Achievements/Button_Achievement"));
         _go.transform.SetParent(gridLayout.transform);
 
         _go.transform.localScale = new Vector3(1, 1, 1);

@@ -338,9 +338,9 @@ public class MenuController : MonoBehaviour
 		WWWForm form = new WWWForm ();
 		form.AddField ("query", "save_user_currencies");
 		form.AddField ("user_id", UserManager.user.id);
-		form.AddField ("currency_hate", (int)UserManager.user.currency_hate);
-		form.AddField ("currency_love", (int)UserManager.user.currency_love);
-		form.AddField ("currency_hard", (int)UserManager.user.currency_hard);
+		form.AddField ("currency_hate", UserManager.user.currency_hate);
+		form.AddField ("currency_love", UserManager.user.currency_love);
+		form.AddField ("currency_hard", UserManager.user.currency_hard);
 
 		WWW www = new WWW (AppConfig.url_php + "query.php", form);
 		yield return www;

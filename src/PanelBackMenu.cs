@@ -39,10 +39,10 @@ public class PanelBackMenu : MonoBehaviour
     void Update()
     {
         currentLove = Utils.CountNumberIncreaseValue(SlapController.num_Loves, currentLove);
-        textValueLove.text = Utils.GetIntFormated(currentLove).ToString();
+        textValueLove.text = Utils.GetIntFormated(currentLove);
 
         currentHate = Utils.CountNumberIncreaseValue(SlapController.num_Hates, currentHate);
-        textValueHate.text = Utils.GetIntFormated(currentHate).ToString();
+        textValueHate.text = Utils.GetIntFormated(currentHate);
 
         //Current BACK LEVEL & Status...
         textUserLevel.text = "LEVEL " + UserManager.user.level;

@@ -82,7 +82,7 @@ public class PanelCustomItems : MonoBehaviour
         {
             if(item != null)
             {
-                GameObject _go = Instantiate(Resources.Load<GameObject>("UI/UI_CustomItems/CustomItemButton")) as GameObject;
+                GameObject _go = Instantiate(Resources.Load<GameObject>("UI/UI_CustomItems/CustomItemButton"));
                 _go.transform.SetParent(gridLayout.transform);
                 _go.transform.localScale = new Vector3(1, 1, 1);
 

@@ -274,7 +274,7 @@ public class PanelHome : MonoBehaviour {
 			{
 				validCounter++;
 
-				GameObject tmp = GameObject.Instantiate(Resources.Load<GameObject>("UI/UI_SelectCharacter/ButtonMenuCharacter")) as GameObject;
+				GameObject tmp = GameObject.Instantiate(Resources.Load<GameObject>("UI/UI_SelectCharacter/ButtonMenuCharacter"));
 				tmp.transform.SetParent(gridLayout.transform);
 				tmp.transform.localScale = new Vector3(1,1,1);
 

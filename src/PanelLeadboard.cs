@@ -321,7 +321,7 @@ public class PanelLeadboard : MonoBehaviour
 				if (myCounter <= 10)
 					prefabEntry = prefabUIEntryTop10;
 
-				GameObject newEntry = (GameObject)Instantiate (prefabEntry);
+				GameObject newEntry = Instantiate (prefabEntry);
 				newEntry.transform.SetParent (gridLayout);
 				newEntry.transform.localScale = new Vector3 (1,1,1);
 				LeadboardUIEntry leadboardUiEntry = newEntry.GetComponent<LeadboardUIEntry> ();

@@ -327,7 +327,7 @@ public class PanelLevelUp : MonoBehaviour {
 		{
 			if (reward != null)
 			{
-				GameObject tmp = GameObject.Instantiate(prefabButton) as GameObject;
+				GameObject tmp = GameObject.Instantiate(prefabButton);
 				tmp.transform.SetParent(gridLayout.transform);
 				tmp.transform.localScale = new Vector3(1,1,1);
 

@@ -36,7 +36,7 @@ public class PanelLevelUpButton : MonoBehaviour {
 		else if (_reward.rewardType == PanelLevelUp.LevelUpRewardTypes.Weapon)
 		{
 			//Destroy All Components unavilable
-			Button tmpButton = (Button)gameObject.GetComponent<Button>();
+			Button tmpButton = gameObject.GetComponent<Button>();
 			if (tmpButton != null)
 			{
 				// Removing the Button makes weapon cards non-clickable, so OnClick cannot select
@@ -45,7 +45,7 @@ public class PanelLevelUpButton : MonoBehaviour {
 			}
 
 			//Change Background image
-			Image tmpImage = (Image)gameObject.GetComponent<Image>();
+			Image tmpImage = gameObject.GetComponent<Image>();
 			if (tmpImage != null)
 				tmpImage.sprite = popUpOn;
 

@@ -205,13 +205,13 @@ public class PanelShop : MonoBehaviour
     void Update()
     {
         valueHard = Utils.CountNumberIncreaseValue(UserManager.user.currency_hard, valueHard);
-        text_currencyHard.text = Utils.GetIntFormated(valueHard).ToString();
+        text_currencyHard.text = Utils.GetIntFormated(valueHard);
 
         valueLove = Utils.CountNumberIncreaseValue(UserManager.user.currency_love, valueLove);
-        text_currencyLove.text = Utils.GetIntFormated(valueLove).ToString();
+        text_currencyLove.text = Utils.GetIntFormated(valueLove);
        
         valueHate = Utils.CountNumberIncreaseValue(UserManager.user.currency_hate, valueHate);
-        text_currencyHate.text = Utils.GetIntFormated(valueHate).ToString();
+        text_currencyHate.text = Utils.GetIntFormated(valueHate);
     }
 
     void ResetContents()
@@ -420,7 +420,7 @@ public class PanelShop : MonoBehaviour
 
         for (int i = 0; i < size; i++)
         {
-            this.selectedWeaponFullName = (jsonFile["name"]);
+            this.selectedWeaponFullName = jsonFile["name"];
             this.detailName.text = this.selectedWeaponFullName.ToUpper();
             this.detailDescription.text = string.Empty;
 
@@ -447,7 +447,7 @@ public class PanelShop : MonoBehaviour
                     this.bUpgrade.SetActive(true);
                 }
 
-                string type = (jsonFile["type"]);
+                string type = jsonFile["type"];
 
                 for (int k = 0; k < 5; k++)
                 {

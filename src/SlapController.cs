@@ -333,7 +333,7 @@ public class SlapController : MonoBehaviour
             // Single mode scales the knockout target with user level. Example: level 4 gives 50 +
             // 4 * 25 = 150 and a multiplier of 0.5 + 4 * 0.5 = 2.5. The clamps below cap these at
             // 250 (level 8 and up) and 5 (level 9 and up).
-            knockOutObjective = 50 + ((int)UserManager.user.level * 25);
+            knockOutObjective = 50 + (UserManager.user.level * 25);
             knockOutSpeedMultiplier = 0.5f + (UserManager.user.level * 0.5f);
             knockOutObjective = Mathf.Clamp(knockOutObjective, 50, 250);
             knockOutSpeedMultiplier = Mathf.Clamp(knockOutSpeedMultiplier, 0.5f, 5);
@@ -456,7 +456,7 @@ public class SlapController : MonoBehaviour
 
         for (int i = 0; i < numWeaponPointers; i++)
         {
-            GameObject GO_pointer = Instantiate(pointerTrasform.gameObject) as GameObject;
+            GameObject GO_pointer = Instantiate(pointerTrasform.gameObject);
             weaponPointers[i] = GO_pointer.GetComponent<WeaponPointer>();
             GO_pointer.transform.SetParent(pointerTrasform.parent);
         }
@@ -469,12 +469,12 @@ public class SlapController : MonoBehaviour
 
         for (int i = 0; i < 5; i++)
         {
-            GameObject GO = Instantiate(Resources.Load<GameObject>("UI/InGame/CoinIcon")) as GameObject;
+            GameObject GO = Instantiate(Resources.Load<GameObject>("UI/InGame/CoinIcon"));
             coinIcons[i] = GO.GetComponent<Image>();
             GO.transform.SetParent(Canvas3D.transform);
             GO.SetActive(false);
 
-            GameObject GO2 = Instantiate(Resources.Load<GameObject>("UI/InGame/slapValueFloatingText")) as GameObject;
+            GameObject GO2 = Instantiate(Resources.Load<GameObject>("UI/InGame/slapValueFloatingText"));
             slapValueFloatingText[i] = GO2.GetComponent<Text>();
             GO2.transform.SetParent(Canvas3D.transform);
             GO2.SetActive(false);

@@ -31,7 +31,7 @@ public class UIParticlesManager : MonoBehaviour {
 		//instantiate particles
 		for (int n = 0; n < poolSize; n++) {
 			UIParticle newPart = new UIParticle ();
-			GameObject newGO = Instantiate (prefab) as GameObject;
+			GameObject newGO = Instantiate (prefab);
 			newPart.image = newGO.GetComponent<Image> ();
 			newPart.image.transform.SetParent (transform);
 			newPart.image.transform.localScale = new Vector3(1f,1f,1f);
