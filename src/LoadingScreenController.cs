@@ -96,10 +96,9 @@ public class LoadingScreenController : MonoBehaviour {
 			AppConfig.isOnline = false;
 			//IF NO INTERNET AND NEVER OPENED THE APP BEFORE
 
-			bool peticion = PlayerPrefs.HasKey ("FIRST_TIME");
 			// FIRST_TIME is written only after a complete online load. A device that has never
 			// finished one stops here with internetDataLoaded false and stays in this scene.
-			if(!peticion)
+			if(!PlayerPrefs.HasKey ("FIRST_TIME"))
 			{
 				Debug.Log ("FIRST TIME OF LAUNCH... WE NEED INTERNET");
 				//AND NEVER OPENED THE APP... WE SHOW NO INTERNET PANEL

@@ -59,8 +59,7 @@ public class PanelDailyReward : MonoBehaviour {
 						
 			Debug.Log ("Daily reward -> Last date: " + deviceLastRewardDate.ToString ());
 
-			System.TimeSpan ts = new System.TimeSpan ();
-			ts = serverLastRewardDate - deviceLastRewardDate;
+			System.TimeSpan ts = serverLastRewardDate - deviceLastRewardDate;
 
 			Debug.Log ("Daily reward Difference: " + ts.Minutes);
 

@@ -49,8 +49,7 @@ public class PanelHoursReward : MonoBehaviour {
 
 	public void GenerateNextReward()
 	{
-		DateTime nextDate = DateTime.Now;
-		nextDate = nextDate.AddMinutes(minutesForNewReward);
+		DateTime nextDate = DateTime.Now.AddMinutes(minutesForNewReward);
 		
 		// Stored in the invariant culture's DateTime format and parsed back the same way in
 		// CheckTime, so a change of the device's language or region keeps it readable.

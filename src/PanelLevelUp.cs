@@ -275,8 +275,7 @@ public class PanelLevelUp : MonoBehaviour {
 	/* REWARD WEAPONS */
 	private void GetUnlockedWeapons()
 	{
-		Object[] weaponsJson;
-		weaponsJson = Resources.LoadAll("WeaponsJson");
+		Object[] weaponsJson = Resources.LoadAll("WeaponsJson");
 
 		Debug.Log("weapons: " + weaponsJson.Length +" / Level: "+UserManager.user.level);
 

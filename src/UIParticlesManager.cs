@@ -52,8 +52,7 @@ public class UIParticlesManager : MonoBehaviour {
 		if (currentParticle >= poolSize) {
 			currentParticle = 0;
 		}
-		UIParticle part = array [currentParticle];
-		return part;
+		return array [currentParticle];
 
 	}
 
