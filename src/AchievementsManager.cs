@@ -130,9 +130,9 @@ public class AchievementsManager : MonoBehaviour
         string json = "[";
 
         int c = 0;
-        foreach (KeyValuePair<string, AchievementJSONClass> psr in achievementsContent)
+        foreach (KeyValuePair<string, AchievementJSONClass> entry in achievementsContent)
         {
-            json += JsonUtility.ToJson(psr.Value);
+            json += JsonUtility.ToJson(entry.Value);
             c++;
             if (c < achievementsContent.Count)
                 json += ",";

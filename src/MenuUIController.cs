@@ -179,11 +179,11 @@ public class MenuUIController : MonoBehaviour {
 					// bottom edge of its Image. One sprite is shared by the pre-game thumb and
 					// both game-mode thumbs, so characterInThumbGameMode needs at least two
 					// entries.
-					Sprite tempTex = Sprite.Create(characterThumbTexture, new Rect(0.0f, 0.0f, characterThumbTexture.width, characterThumbTexture.height), new Vector2(0.5f, 0f), 1.0f);
-					characterInThumb.sprite = tempTex;
+					Sprite thumbSprite = Sprite.Create(characterThumbTexture, new Rect(0.0f, 0.0f, characterThumbTexture.width, characterThumbTexture.height), new Vector2(0.5f, 0f), 1.0f);
+					characterInThumb.sprite = thumbSprite;
 					characterInThumb.gameObject.SetActive (true);
-					characterInThumbGameMode [0].sprite = tempTex;
-					characterInThumbGameMode [1].sprite = tempTex;
+					characterInThumbGameMode [0].sprite = thumbSprite;
+					characterInThumbGameMode [1].sprite = thumbSprite;
 					thumbLoaded = true;
 				} else
 					Invoke("LoadPreGameDetailThumb",0.5f);

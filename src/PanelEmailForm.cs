@@ -16,18 +16,17 @@ public class PanelEmailForm : MonoBehaviour {
 
     public void TrySendForm() {
 
-		// A true value here means at least one field is empty, so the form is rejected.
-		bool sendable = false;
+		bool hasEmptyField = false;
 
 		if (string.IsNullOrEmpty (mail_subject.text))
-			sendable = true;
+			hasEmptyField = true;
 		
 		foreach (InputField inputF in inputFields) {
 			if (string.IsNullOrEmpty (inputF.text))
-				sendable = true;
+				hasEmptyField = true;
 		}
 		
-		if (sendable) { // if it's NOT done.
+		if (hasEmptyField) { // if it's NOT done.
 
 			AudioManager.PlaySound ("Effects/Locked_button_(failure)");
 

@@ -469,15 +469,15 @@ public class SlapController : MonoBehaviour
 
         for (int i = 0; i < 5; i++)
         {
-            GameObject GO = Instantiate(Resources.Load<GameObject>("UI/InGame/CoinIcon"));
-            coinIcons[i] = GO.GetComponent<Image>();
-            GO.transform.SetParent(Canvas3D.transform);
-            GO.SetActive(false);
+            GameObject GO_CoinIcon = Instantiate(Resources.Load<GameObject>("UI/InGame/CoinIcon"));
+            coinIcons[i] = GO_CoinIcon.GetComponent<Image>();
+            GO_CoinIcon.transform.SetParent(Canvas3D.transform);
+            GO_CoinIcon.SetActive(false);
 
-            GameObject GO2 = Instantiate(Resources.Load<GameObject>("UI/InGame/slapValueFloatingText"));
-            slapValueFloatingText[i] = GO2.GetComponent<Text>();
-            GO2.transform.SetParent(Canvas3D.transform);
-            GO2.SetActive(false);
+            GameObject GO_FloatingText = Instantiate(Resources.Load<GameObject>("UI/InGame/slapValueFloatingText"));
+            slapValueFloatingText[i] = GO_FloatingText.GetComponent<Text>();
+            GO_FloatingText.transform.SetParent(Canvas3D.transform);
+            GO_FloatingText.SetActive(false);
         }
     }
 

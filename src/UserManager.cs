@@ -129,13 +129,13 @@ public class UserManager : MonoBehaviour {
 			{
 				Debug.Log ("Login succesful! :D");
 				//QUE BORRI EL OK DEL PRINCIPIO Y CONVERTIM A JSON (TXT)
-				string var = www.text.Replace("OK", string.Empty);
-				if(var.Contains("FB_LINK"))
+				string json = www.text.Replace("OK", string.Empty);
+				if(json.Contains("FB_LINK"))
 				{
-					var = var.Replace ("FB_LINK", string.Empty);
+					json = json.Replace ("FB_LINK", string.Empty);
 					Debug.Log ("Facebook account linked!");
 				}
-				CreateUser(var);
+				CreateUser(json);
 			}
 			else
 			{
