@@ -31,7 +31,6 @@ public class LowPerformanceDeviceOptimization : MonoBehaviour
         // Each frame moves the average 10% toward the latest frame time, so early readings run
         // high, e.g. ten times actual FPS after one frame.
         deltaTime += (Time.deltaTime - deltaTime) * 0.1f;
-        float msec = deltaTime * 1000.0f;
         FPS = 1.0f / deltaTime;
 
         if (FPS > 1f && FPS <= 15f)

@@ -58,7 +58,6 @@ public class UIParticlesManager : MonoBehaviour {
 
 	public void EmitParticles (Sprite sprite, int numPart = 15)
 	{
-		Vector3 pos = Vector3.zero;
 		for (int n = 0; n < numPart; n++) {
 			UIParticle part = GetNextParticle ();
 

@@ -120,7 +120,7 @@ namespace UnityEngine
                     Texture2D tex = Texture2D.Decode(File.ReadAllBytes(file));
                     if (tex == null) return null;
                     tex.name = name;
-                    return type == typeof(Sprite) ? Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f)) : (Object)tex;
+                    return type == typeof(Sprite) ? Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f)) : tex;
                 case ".prefab": return LoadPrefab(File.ReadAllText(file));
             }
             return null;

@@ -104,7 +104,7 @@ namespace UnityEngine
             values = new Dictionary<string, object>();
             if (!File.Exists(FilePath)) return;
             foreach (KeyValuePair<string, object> p in JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(FilePath)))
-                values[p.Key] = p.Value is long l ? (object)(int)l : p.Value;
+                values[p.Key] = p.Value is long l ? (int)l : p.Value;
         }
 
         public static void Save()
