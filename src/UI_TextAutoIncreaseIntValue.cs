@@ -28,7 +28,7 @@ public class UI_TextAutoIncreaseIntValue : MonoBehaviour
         {
             // Re-reading the saved value each frame lets later changes count up too.
             currentValue = Utils.CountNumberIncreaseValue(PlayerPrefs.GetInt(playerPrefsSource, 0), currentValue);
-            textValue.text = Utils.GetIntFormated(currentValue) + "";
+            textValue.text = Utils.GetIntFormated(currentValue);
         }
 	}
 }
